@@ -12,7 +12,6 @@ using static Raylib_cs.CameraMode;
 using static Raylib_cs.ConfigFlags;
 using static Raylib_cs.KeyboardKey;
 using static Raylib_cs.Sound;
-using static Raylib_cs.Texture;
 
 namespace game3d
 {

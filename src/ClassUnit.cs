@@ -5,30 +5,8 @@ using System.Runtime.InteropServices;
 
 namespace game3d;
 
-class Unit
+partial class Unit
 {
-    public string[] objfile;
-    public string texfile;
-    public string specfile;
-    public static Texture2D atlastexture;
-    public Texture2D noisetex;
-    public static int atlas=0;
-    public int shiptype;
-    public int race;
-    public const int MAXSELECT = 12;    
-    public int[] animframes;
-    public Model []model;
-    public UnitVertices[] vertices;
-    public Texture2D diffuse;
-    public Texture2D specular;
-    public Shader shader;
-    public int shadertex0, groundfog, foga, fogr, fogg, fogb,
-    shadertex1, shadertex2, ambientocclusion, modelMatrix,projectionMatrix, viewMatrix, eyepos, shadow, stype, shaderframe,
-    shaderframespec,envmapping,healy,muzzle,glow,night;
-    public Vector3 xaxis;
-    public Vector3 pos;
-    public Vector3 zaxis;
-    public Vector3 yaxis;
     public static int[] unitmap = new int[90000];
     public static float pblock = 2f;
     public static float lastd=0.05f;

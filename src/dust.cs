@@ -5,7 +5,6 @@ using Raylib_cs;
 using static Raylib_cs.Raylib;
 using static Raylib_cs.Rlgl;
 using static Raylib_cs.Raymath;
-using fnav;
 
 namespace game3d
 {

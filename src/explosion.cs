@@ -5,7 +5,6 @@ using Raylib_cs;
 using static Raylib_cs.Raylib;
 using static Raylib_cs.Rlgl;
 using static Raylib_cs.Raymath;
-using fnav;
 using System.Security.Cryptography;
 
 namespace game3d
@@ -584,7 +583,7 @@ namespace game3d
 		}
 
 
-		public static void initexplosions()
+		public unsafe static void initexplosions()
 		{
 			random = new Random();
 			for (int i = 0; i < maxexplosions; i++)

@@ -7,29 +7,6 @@ using System.Numerics;
 using System.Runtime.Versioning;
 using System.Text.Json.Nodes;
 using static game3d.GameUI;
-using static game3d.Structure;
-using static game3d.IOUtil;
-using static game3d.Camera;
-using static game3d.Gamemenu;
-using static game3d.ExplosionMarks;
-using static game3d.Explosion;
-using static game3d.Convoydialogue;
-using static game3d.Perlin;
-using static game3d.Particle;
-using static game3d.Trafficcontrol;
-using static game3d.Smoke;
-using static game3d.ParticleM;
-using static game3d.Music;
-using static game3d.SaveLoad;
-using static game3d.Subtitle;
-using static game3d.Decals;
-using static game3d.Supply;
-using static game3d.Mission;
-using static game3d.Newsmessage;
-using static game3d.AIPlayers;
-using static game3d.Supplyship;
-using static game3d.Convoy;
-using static game3d.Achievements;
 
 namespace game3d
 {

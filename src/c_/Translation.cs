@@ -3,16 +3,7 @@ using System.Runtime.Versioning;
 using System.Numerics;
 using static Raylib_cs.Raylib;
 using static game3d.GameUI;
-using static game3d.MechFile;
 using static game3d.GameUI;
-using static game3d.Structure;
-using static game3d.Overlay;
-using static game3d.Savemenu;
-using static game3d.Campaign;
-using static game3d.FunScripts;
-using static game3d.Gamemenu;
-using static game3d.Settings;
-using static game3d.Font;
 
 using Raylib_cs;
 
@@ -88,6 +79,33 @@ namespace game3d
 				default:
 					return;
 			}
+		}
+
+		// loads the font and the "english=translation" word pairs of the language in use
+		public static void init(string fontfile, string wordfile)
+		{
+			if (System.IO.File.Exists(wordfile))
+			{
+				var lines = System.Array.FindAll(System.IO.File.ReadAllLines(wordfile), l => l.IndexOf('=') > 0);
+				enwords = System.Array.ConvertAll(lines, l => l.Substring(0, l.IndexOf('=')));
+				mywords = System.Array.ConvertAll(lines, l => l.Substring(l.IndexOf('=') + 1).TrimEnd('\r'));
+				sort();
+			}
+			myfont = GetFontDefault();
+			if (fontfile != "" && System.IO.File.Exists(fontfile))
+			{
+				var codepoints = new System.Collections.Generic.SortedSet<int>();
+				for (int c = 32; c < 127; c++) codepoints.Add(c);
+				foreach (string w in mywords ?? new string[0])
+				{
+					foreach (char c in w) codepoints.Add(c);
+				}
+				int[] cp = new int[codepoints.Count];
+				codepoints.CopyTo(cp);
+				myfont = LoadFontEx(fontfile, 64, cp, cp.Length);
+				UnloadHelper.AddFont(myfont);
+			}
+			ready = 1;
 		}
 
 		private static void sort()

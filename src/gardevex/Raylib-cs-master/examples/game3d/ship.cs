@@ -11,6 +11,8 @@ using static game3d.UnloadHelper;
 
 namespace game3d {
     class ship {
+        public enum Amodecmd { idle = 0, wavehello = 11 }
+        public enum Aframecmd { animalmidpoint0 = 598, wave = 685, getup = 920, karawave = 2810 }
         public static int maxships = 24;
         public static ship[] shiparray = new ship[maxships];
         public static int[] orderarray = new int[maxships];

@@ -1,0 +1,97 @@
+using System;
+using Raylib_cs;
+using Xunit;
+
+[assembly: AssemblyFixture(typeof(game3d.Tests.Game))]
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace game3d.Tests
+{
+    // The one game window of this process, started by the program's own start.
+    public class Game : IDisposable
+    {
+        public static int startstate;
+
+        public Game()
+        {
+            Program.init();
+            Program.frame();
+            startstate = Program.gamestate;
+        }
+
+        public void Dispose()
+        {
+            Program.quit();
+        }
+
+        // a left click at a point of the 1920x1080 layout, through the main menu's own handling
+        public static void clickmenu(int x, int y)
+        {
+            GameUI.mx = x;
+            GameUI.my = y;
+            GameUI.lpress = 1;
+            GameUI.lclick = 1;
+            Raylib.BeginDrawing();
+            Program.mainmenu();
+            Raylib.EndDrawing();
+        }
+
+        public static void play()
+        {
+            Program.gamestate = Program.MENU;
+            Program.inprogress = 0;
+            clickmenu(GameUI.play_x + 10, GameUI.play_y + 10);
+        }
+    }
+
+    public class BattleTests
+    {
+        [Fact]
+        public void Start_reaches_the_menu_with_every_init_done()
+        {
+            Assert.Equal(Program.MENU, Game.startstate);
+            Assert.All(Unit.unitarray, u => Assert.NotNull(u));
+            Assert.All(ship.shiparray, s => Assert.NotNull(s));
+            Assert.All(Building.buildingarray, b => Assert.NotNull(b));
+            Assert.NotNull(ship.random);
+            Assert.Equal(1, Translation.ready);
+        }
+
+        [Fact]
+        public void Play_starts_a_battle_in_which_enemies_land_and_units_take_damage()
+        {
+            Program.substate = 0;
+            Game.play();
+            Assert.Equal(Program.GROUNDBATTLE, Program.gamestate);
+            Program.frame();
+            Program.briefingframe = 1141;
+            int landed = 0, damaged = 0;
+            for (int f = 0; f < 3000 && (landed == 0 || damaged == 0); f++)
+            {
+                Program.frame();
+                foreach (Unit u in Unit.unitarray)
+                {
+                    if (u.race == 2 && u.hp > 0) landed = 1;
+                    if (u.hp > 0 && u.hp < u.basehp) damaged = 1;
+                }
+            }
+            Assert.Equal(1, landed);
+            Assert.Equal(1, damaged);
+        }
+
+        [Fact]
+        public void A_scenario_flag_removes_its_enemy_type()
+        {
+            Program.substate = 1;
+            Scenario.scenario_in_play = 1;
+            Game.play();
+            Assert.Equal(0, Scenario.ms.etank_can_deploy);
+            Unit tank = Array.Find(Unit.unitarray, u => u.race == 2 && u.shiptype == 4);
+            tank.hp = tank.basehp;
+            Program.frame();
+            Assert.True(tank.hp <= 0);
+            Assert.Equal(-10000, tank.x);
+            Program.substate = 0;
+        }
+    }
+}
