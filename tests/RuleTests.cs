@@ -16,12 +16,15 @@ namespace game3d.Tests
         [Fact]
         public void LocalStorage_survives_a_reload_from_its_file()
         {
+            string kept = LocalStorage.getitem("difficulty");
             LocalStorage.setitem("difficulty", "3");
             LocalStorage.finalise();
             LocalStorage.setitem("difficulty", "1");
             LocalStorage.load();
             Assert.Equal("3", LocalStorage.getitem("difficulty"));
             Assert.Equal("", LocalStorage.getitem("nosuchkey"));
+            LocalStorage.setitem("difficulty", kept);
+            LocalStorage.finalise();
         }
 
         [Fact]
