@@ -1700,7 +1700,7 @@ namespace game3d
                         DrawText("This is SANDBOX mode.", RescaleX(40), RescaleY(120 + moveby), largefont, new Color(192, 192, 192, (int)a));
                     }
                 }
-                if (Profile.debugon != 0)
+                if (showfps != 0)
                 {
                     DrawText(Program.fps.ToString(), RescaleX(40), RescaleY(300), smallfont, Color.LightGray);
                 }
