@@ -64,8 +64,6 @@ namespace game3d.Tests
             int smallfont = GameUI.smallfont, normalfont = GameUI.normalfont, largefont = GameUI.largefont;
             Game.clickmenu(GameUI.language_x[1] + 10, GameUI.language_y[1] + 10);
             Assert.Equal("zh", GameUI.language);
-            Assert.Equal(0, Translation.ready);
-            Game.clickmenu(0, 0);
             Assert.Equal(1, Translation.ready);
             foreach (string line in File.ReadAllLines("media/txt/zh.txt"))
             {
@@ -73,7 +71,6 @@ namespace game3d.Tests
             }
             Assert.Equal("Conflict 3049", Translation.translate("Conflict 3049"));
             Game.clickmenu(GameUI.language_x[0] + 10, GameUI.language_y[0] + 10);
-            Game.clickmenu(0, 0);
             Assert.Equal("en", GameUI.language);
             Assert.Equal(1, Translation.ready);
             Assert.Equal("Play", Translation.translate("Play"));

@@ -185,7 +185,7 @@ namespace game3d
 					output = mywords[check];
 					return output;
 				}
-				if (sum % 2 != 0)
+				if ((lowerBound + upperBound) % 2 != 0)
 				{
 					if (check + 1 <= upperBound)
 					{
