@@ -26,10 +26,11 @@ namespace game3d.Tests
             Raylib.EndDrawing();
         }
 
+        // on screen above the HUD (minimap, panels), where a click reaches the world
         static bool onscreen(Vector3 p, Camera3D cam)
         {
             Vector2 s = Raylib.GetWorldToScreen(p, cam);
-            return s.X > 50 && s.X < Program.resx - 50 && s.Y > 75 && s.Y < Program.resy - 50;
+            return s.X > 50 && s.X < Program.resx - 50 && s.Y > 75 && s.Y < GameUI.RescaleY(700);
         }
 
         static void center()
