@@ -65,8 +65,11 @@ namespace game3d.Tests
             Assert.Equal(Program.GROUNDBATTLE, Program.gamestate);
             Program.frame();
             Program.briefingframe = 1141;
+            Program.frame();
+            Program.wavedelay = 0; // no wait for the first wave: the enemy carrier sends it now
+            Program.deploy = 1;
             int landed = 0, damaged = 0;
-            for (int f = 0; f < 3000 && (landed == 0 || damaged == 0); f++)
+            for (float t = 0; t < 10000 && (landed == 0 || damaged == 0); t += Program.delta) // game time, as fast or slow as the machine runs frames
             {
                 Program.frame();
                 foreach (Unit u in Unit.unitarray)
