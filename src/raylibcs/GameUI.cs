@@ -415,6 +415,7 @@ namespace game3d
             {
                 return;
             }
+            doproduction();
             if (Building.IsCategoryAlive(8) == 0)
             {
                 return;
@@ -1275,6 +1276,366 @@ namespace game3d
             }          
         }
 
+        // advances the first unit of a queue by its cost rate, faster with the Build Rate upgrade; 1 when it completes
+        public static int advancebuild(ref int queued, ref float build, float tobuild, float cost)
+        {
+            if (queued <= 0)
+            {
+                return 0;
+            }
+            build += cost / 100000f * Program.delta * (1 + 0.05f * upgradelevel[upgrade_build_rate]);
+            if (build < tobuild)
+            {
+                return 0;
+            }
+            build = 0;
+            queued--;
+            return 1;
+        }
+        // an improvement, once started, goes on to 100 at the research rate
+        public static float advanceimprove(float improve)
+        {
+            if (improve > 0 && improve < 100)
+            {
+                improve += upgraderate * Program.delta * (1 + 0.05f * upgradelevel[upgrade_build_rate]);
+            }
+            return improve;
+        }
+        // the production queued at each building goes on while the building stands
+        public static void doproduction()
+        {
+            if (Building.IsCategoryAlive(Building.SPACECOMMS) != 0)
+            {
+                if (advancebuild(ref buildfighters, ref fighterbuild, fightertobuild, fightercost) != 0)
+                {
+                    BuildShip(2);
+                }
+                if (advancebuild(ref buildbombers, ref bomberbuild, bombertobuild, bombercost) != 0)
+                {
+                    BuildShip(3);
+                }
+                if (advancebuild(ref buildcruisers, ref cruiserbuild, cruisertobuild, cruisercost) != 0)
+                {
+                    BuildShip(1);
+                }
+            }
+            if (Building.IsCategoryAlive(Building.HEAVYVEHICLES) != 0)
+            {
+                if (advancebuild(ref buildtank, ref tankbuild, tanktobuild, tankcost) != 0)
+                {
+                    BuildUnit(2);
+                }
+                tanktreadimprove = advanceimprove(tanktreadimprove);
+            }
+            int queued = buildinfantry + buildassaultinfantry + builddefenders;
+            if (Building.IsCategoryAlive(Building.BARRACKS) != 0 && advancebuild(ref queued, ref infantrybuild, infantrytobuild, infantrycost) != 0)
+            {
+                if (buildinfantry > 0)
+                {
+                    buildinfantry--;
+                    BuildUnit(1);
+                }
+                else if (buildassaultinfantry > 0)
+                {
+                    buildassaultinfantry--;
+                    BuildUnit(11);
+                }
+                else
+                {
+                    builddefenders--;
+                    BuildUnit(21);
+                }
+            }
+            if (Building.IsCategoryAlive(Building.ENGINEERING) != 0)
+            {
+                if (advancebuild(ref buildmech, ref mechbuild, mechtobuild, mechcost) != 0)
+                {
+                    BuildUnit(5);
+                }
+                mechupgrade = advanceimprove(mechupgrade);
+                //the engineering bay repairs damaged buildings at the rate an engineer does
+                if (ship.random.NextDouble() < 0.02)
+                {
+                    BuildBuilding(Building.ENGINEERING);
+                }
+            }
+            if (Building.IsCategoryAlive(Building.AIRTRAFFICCONTROL) != 0)
+            {
+                fasterdropship = advanceimprove(fasterdropship);
+            }
+        }
+        public static Rectangle iconframe = new Rectangle(256, 256, 128, 128);
+        public static Rectangle whole(Texture2D tx)
+        {
+            return new Rectangle(0, 0, tx.Width, tx.Height);
+        }
+        // a command panel button at 1920x1080 geometry: hover, tooltip, queue and progress; 1 when clicked
+        public static int panelbutton(string label, string tip, Texture2D tx, Rectangle src, int x, int y, int w, int h, float progress, int queued)
+        {
+            int clicked = 0;
+            Texture2D bt = button01;
+            if (mx > x && mx < x + w && my > y && my < y + h)
+            {
+                if (lpress != 0)
+                {
+                    mpressxy = x + y * 1920;
+                }
+                NoMoveCam = 1;
+                NoDeselect = 1;
+                bt = button01a;
+                if (lclick != 0 && mpressxy == x + y * 1920)
+                {
+                    lclick = 0;
+                    clicked = 1;
+                }
+                settooltip(tip);
+            }
+            Raylib.DrawTexturePro(bt, whole(bt), new Rectangle(RescaleX(x), RescaleY(y), RescaleX(w), RescaleY(h)), new Vector2(0, 0), 0, Color.White);
+            Raylib.DrawTexturePro(tx, src, new Rectangle(RescaleX(x + w / 2 - 40), RescaleY(y + 5), RescaleX(80), RescaleY(80)), new Vector2(0, 0), 0, Color.White);
+            if (progress > 0)
+            {
+                progress = Math.Min(progress, 100);
+                Raylib.DrawRectangle(RescaleX(x + 10), RescaleY(y + h - 84), RescaleX(progress * (w - 20) / 100f), RescaleY(20), Color.SkyBlue);
+                DrawText(((int)progress).ToString() + "%", RescaleX(x + 25), RescaleY(y + h - 60), normalfont, Color.White);
+            }
+            if (queued > 0)
+            {
+                DrawText("x" + queued.ToString(), RescaleX(x + 10), RescaleY(y + 10), normalfont, Color.White);
+            }
+            DrawText(label, RescaleX(x + 12), RescaleY(y + h - 30), smallfont, Color.White);
+            return clicked;
+        }
+        // the command panel of the selected building or soldiers
+        public static void handlepanel()
+        {
+            if (RTSInput.selectedunits != null)
+            {
+                handlesoldiers();
+                return;
+            }
+            for (int i = 1; i < Building.maxbuildings; i++)
+            {
+                if (Building.buildingarray[i].selected != 0 && Building.buildingarray[i].hp > 0)
+                {
+                    handlebuilding(Building.buildingarray[i].category);
+                }
+            }
+        }
+        public static void handlebuilding(int c)
+        {
+            int click = 0;
+            long ms = Program.gametimer.ElapsedMilliseconds;
+            switch (c)
+            {
+                case Building.SPACECOMMS:
+                    if (panelbutton("Fighter", "Build a fighter for the fleet in orbit", starship, whole(starship), bf_x, bf_y, bf_w, bf_h, fighterbuild * 100 / fightertobuild, buildfighters) != 0)
+                    {
+                        buildfighters++;
+                        click = 1;
+                    }
+                    if (panelbutton("Bomber", "Build a bomber for the fleet in orbit", starship, whole(starship), bb_x, bb_y, bb_w, bb_h, bomberbuild * 100 / bombertobuild, buildbombers) != 0)
+                    {
+                        buildbombers++;
+                        click = 1;
+                    }
+                    if (panelbutton("Cruiser", "Build a battle cruiser", starship, whole(starship), bc_x, bc_y, bc_w, bc_h, cruiserbuild * 100 / cruisertobuild, buildcruisers) != 0)
+                    {
+                        buildcruisers++;
+                        click = 1;
+                    }
+                    break;
+                case Building.HEAVYVEHICLES:
+                    if (panelbutton("Tank", "Build a heavy tank", tankicon, iconframe, t_x, t_y, t_w, t_h, tankbuild * 100 / tanktobuild, buildtank) != 0)
+                    {
+                        buildtank++;
+                        click = 1;
+                    }
+                    if (panelbutton("Tank Treads", "Improve the treads of your tanks", tankicon, iconframe, ti_x, ti_y, ti_w, ti_h, tanktreadimprove, 0) != 0 && tanktreadimprove == 0)
+                    {
+                        tanktreadimprove = upgraderate;
+                        click = 1;
+                    }
+                    break;
+                case Building.AIRTRAFFICCONTROL:
+                    if (Program.IsReleased(1, 3, ms) != 0 && panelbutton("Reinforcements", "Request a dropship of reinforcements", standardicon, iconframe, bi2_x, bi2_y, bi2_w, bi2_h, 0, requestdropship) != 0 && requestdropship == 0)
+                    {
+                        requestdropship = 1;
+                        click = 1;
+                    }
+                    if (panelbutton("Airstrike", isairstrikeallowed() != 0 ? "Call your fighters and bombers down for an airstrike" : "No aircraft free for an airstrike", starship, whole(starship), ar_x, ar_y, ar_w, ar_h, 0, 0) != 0 && isairstrikeallowed() != 0)
+                    {
+                        callforairstrike();
+                        click = 1;
+                    }
+                    if (panelbutton("Faster Dropship", "Improve the speed of your dropships", starship, whole(starship), tg_x, tg_y, tg_w, tg_h, fasterdropship, 0) != 0 && fasterdropship == 0)
+                    {
+                        fasterdropship = upgraderate;
+                        click = 1;
+                    }
+                    if (requestdropship != 0)
+                    {
+                        DrawText("Dropship inbound", RescaleX(dep_x), RescaleY(dep_y), normalfont, Color.White);
+                    }
+                    break;
+                case Building.BARRACKS:
+                    if (panelbutton("Infantry", "Train a rifleman", standardicon, iconframe, bi_x, bi_y, bi_w, bi_h, buildinfantry > 0 ? infantrybuild * 100 / infantrytobuild : 0, buildinfantry) != 0)
+                    {
+                        buildinfantry++;
+                        click = 1;
+                    }
+                    if (panelbutton("Assault Inf.", "Train assault infantry", assaulticon, iconframe, ba_x, ba_y, ba_w, ba_h, buildinfantry == 0 && buildassaultinfantry > 0 ? infantrybuild * 100 / infantrytobuild : 0, buildassaultinfantry) != 0)
+                    {
+                        buildassaultinfantry++;
+                        click = 1;
+                    }
+                    if (panelbutton("Defenders", "Train defenders", defendericon, iconframe, bd_x, bd_y, bd_w, bd_h, buildinfantry + buildassaultinfantry == 0 ? infantrybuild * 100 / infantrytobuild : 0, builddefenders) != 0)
+                    {
+                        builddefenders++;
+                        click = 1;
+                    }
+                    break;
+                case Building.ENGINEERING:
+                    if (Program.IsReleased(1, 2, ms) == 0)
+                    {
+                        break;
+                    }
+                    if (panelbutton("Walker", "Build a WarMachine walker", walkericon, iconframe, bm_x, bm_y, bm_w, bm_h, mechbuild * 100 / mechtobuild, buildmech) != 0)
+                    {
+                        buildmech++;
+                        click = 1;
+                    }
+                    if (panelbutton("Walker Upgrade", "Improve the armour and fire rate of new walkers", walkericon, iconframe, bmi_x, bmi_y, bmi_w, bmi_h, mechupgrade, 0) != 0 && mechupgrade == 0)
+                    {
+                        mechupgrade = upgraderate;
+                        click = 1;
+                    }
+                    break;
+            }
+            if (click != 0)
+            {
+                Audio.BuildingClick(c);
+            }
+        }
+        public static void handlesoldiers()
+        {
+            int soldiers = 0;
+            int engineers = 0;
+            foreach (int g in RTSInput.selectedunits)
+            {
+                if (Unit.unitarray[g].race == 1 && Unit.unitarray[g].hp > 0 && Unit.unitarray[g].shiptype % 10 == 1)
+                {
+                    soldiers++;
+                    if (Unit.unitarray[g].soldiertype == 2)
+                    {
+                        engineers++;
+                    }
+                }
+            }
+            if (soldiers == 0)
+            {
+                return;
+            }
+            long ms = Program.gametimer.ElapsedMilliseconds;
+            int action = 0;
+            if (panelbutton("Disperse", "Spread out instead of keeping to the squad", cover, whole(cover), disperse_x, disperse_y, disperse_w, disperse_h, 0, 0) != 0)
+            {
+                action = 1;
+            }
+            if (panelbutton("Patrol", "Patrol around this position", standardicon, iconframe, patrol_x, patrol_y, patrol_w, patrol_h, 0, 0) != 0)
+            {
+                action = 2;
+            }
+            if (panelbutton("Sergeant", "Promote to sergeant, leading the soldiers near him", sergeant, whole(sergeant), sergeant_x, sergeant_y, sergeant_w, sergeant_h, 0, 0) != 0)
+            {
+                action = 3;
+            }
+            if (Program.IsReleased(1, 5, ms) != 0 && panelbutton("Medic", "Train as a medic", medic, whole(medic), medic_x, medic_y, medic_w, medic_h, 0, 0) != 0)
+            {
+                action = 4;
+            }
+            if (Program.IsReleased(1, 6, ms) != 0 && panelbutton("Engineer", "Train as an engineer", engineer, whole(engineer), engineer_x, engineer_y, engineer_w, engineer_h, 0, 0) != 0)
+            {
+                action = 5;
+            }
+            if (Program.IsReleased(1, 8, ms) != 0 && panelbutton("Heavy", "Train as an anti tank heavy", heavy, whole(heavy), heavy_x, heavy_y, heavy_w, heavy_h, 0, 0) != 0)
+            {
+                action = 6;
+            }
+            if (engineers > 0)
+            {
+                if (panelbutton("Razorwire", "Lay razorwire here", engineer, whole(engineer), wk1_x, wk1_y, wk1_w, wk1_h, 0, 0) != 0)
+                {
+                    action = 7;
+                }
+                if (panelbutton("Tank Traps", "Place tank traps here", engineer, whole(engineer), wk2_x, wk2_y, wk2_w, wk2_h, 0, 0) != 0)
+                {
+                    action = 8;
+                }
+                if (panelbutton("Sentry Gun", "Build a sentry gun here", sentryicon, iconframe, wk3_x, wk3_y, wk3_w, wk3_h, 0, 0) != 0)
+                {
+                    action = 9;
+                }
+            }
+            if (action == 0)
+            {
+                return;
+            }
+            if (action >= 3 && action <= 6)
+            {
+                Audio.Click();
+            }
+            else
+            {
+                Audio.MoveInfantry();
+            }
+            int[] soldiertypes = { 0, 0, 0, 3, 1, 2, 4 };
+            foreach (int g in RTSInput.selectedunits)
+            {
+                Unit u = Unit.unitarray[g];
+                if (u.race != 1 || u.hp <= 0 || u.shiptype % 10 != 1)
+                {
+                    continue;
+                }
+                int before = u.soldiertype;
+                switch (action)
+                {
+                    case 1:
+                        u.disperse = 1;
+                        u.patrol = 0;
+                        break;
+                    case 2:
+                        u.patrol = 1;
+                        u.disperse = 0;
+                        break;
+                    case 3:
+                        promoteunit(g);
+                        break;
+                    case 4:
+                    case 5:
+                    case 6:
+                        if (u.soldiertype == 0)
+                        {
+                            u.soldiertype = soldiertypes[action];
+                            u.rank = action == 4 ? "Mdc." : action == 5 ? "Eng." : u.rank;
+                        }
+                        break;
+                    default:
+                        if (u.soldiertype == 2)
+                        {
+                            u.worktype = action - 6;
+                            u.workx = u.x;
+                            u.workz = u.z;
+                            u.working = u.worktype == 1 ? 150 : 300;
+                        }
+                        break;
+                }
+                //one soldier is promoted a click
+                if (u.soldiertype != before)
+                {
+                    return;
+                }
+            }
+        }
         public static string levelupmsg(int level)
         {
             switch (level)
@@ -2799,6 +3160,10 @@ namespace game3d
                         Unit.unitarray[newselect].selected = 1;
                         Unit.WaveHello(newselect);
                         Audio.Notification();
+                        if (Unit.unitarray[newselect].shiptype % 10 == 1)
+                        {
+                            Audio.SelectInfantry();
+                        }
                         lpress = 0;
                         lclick = 0;
                         ldown = 0;
