@@ -118,7 +118,7 @@ namespace game3d.Tests
             newbattle();
             Program.gamestate = Program.SPACEBATTLE;
             ship s = ship.shiparray[Program.followi];
-            Vector3 at = new Vector3(s.x, s.y, s.z);
+            Vector3 at = new Vector3(s.x, s.y, s.z) * s.scale;
             int uframe = Unit.uframe;
             Program.camerashake = 0;
             center();
