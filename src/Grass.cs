@@ -956,6 +956,52 @@ namespace game3d
 
 		}
 
+		// grass, rocks, trees (nearer models, then their two LODs further off), craters in use, and bushes
+		public static void draw(Camera3D camera)
+		{
+			for (int i = 0; i < maxgtype; i++)
+			{
+				Grass g = grassarray[i];
+				Ground.setuniforms(g.shader, camera, g.viewMatrix, g.projectionMatrix, g.eyepos, g.groundfog, g.fogr, g.fogg, g.fogb, g.foga, g.night, g.snowing, g.ambientocclusion);
+			}
+			Ground.setuniforms(bushshader, camera, bviewMatrix, bprojectionMatrix, beyepos, bgroundfog, bfogr, bfogg, bfogb, bfoga, bnight, -1, bambientocclusion);
+			for (int j = 0; j < maxgrasses; j++)
+			{
+				Grass g = grassarray[orderarray[j]];
+				if (g.y < -10)
+				{
+					continue;
+				}
+				Model m = g.model;
+				if (g.gtype == 3 || g.gtype == 6)
+				{
+					float d = Raymath.Vector3Distance(camera.Position, new Vector3(g.x, g.y, g.z));
+					int lodlevel = d < 250 ? 0 : (d < 500 ? 1 : 2);
+					int variant = g.gtype == 3 ? orderarray[j] % 3 : 0; // clumps (6) load only the first tree
+					switch (variant * 3 + lodlevel)
+					{
+						case 0: m = g.model; break;
+						case 1: m = g.lod; break;
+						case 2: m = g.lod_1; break;
+						case 3: m = g.model2; break;
+						case 4: m = g.lod2; break;
+						case 5: m = g.lod_2; break;
+						case 6: m = g.model3; break;
+						case 7: m = g.lod3; break;
+						case 8: m = g.lod_3; break;
+					}
+				}
+				Ground.drawmodel(m, g.shader, g.modelMatrix, Ground.transform(new Vector3(g.x, g.y, g.z), g.angle, g.sc), Color.White);
+			}
+			for (int j = 0; j < maxbush; j++)
+			{
+				if (bushposx[j] != 0)
+				{
+					Ground.drawmodel(bush, bushshader, bmodelMatrix, Ground.transform(bushpos[j], bushposangle[j], scale), Color.White);
+				}
+			}
+		}
+
 		public static void ReInit()
 		{
 			for (int i = 0; i < cover.Length; i++)

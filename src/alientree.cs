@@ -113,6 +113,20 @@ for (int j=0;j<6;j++)
 
 		}//end createalientree
 
+		// the alien plants in use (y >= 0), model by group i%6 as orderarray groups them
+		public static void draw(Camera3D camera)
+		{
+			Ground.setuniforms(cshader, camera, cviewMatrix, cprojectionMatrix, -1, cgroundfog, cfogr, cfogg, cfogb, cfoga, cnight, -1, ambientocclusion);
+			for (int j = 0; j < maxalientrees; j++)
+			{
+				int i = orderarray[j];
+				if (alientrees[i].y >= 0)
+				{
+					Ground.drawmodel(cmodel[i % 6], cshader, cmodelMatrix, Ground.transform(new Vector3(alientrees[i].x, alientrees[i].y, alientrees[i].z), alientrees[i].angle, alientrees[i].scale), Color.White);
+				}
+			}
+		}
+
 		public static unsafe void init()
 		{
                         random=new Random();

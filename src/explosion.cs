@@ -492,7 +492,8 @@ namespace game3d
 		{
 			if (useshader != 0)
 			{
-				return;//not used
+				drawshaded(camera);
+				return;
 			}
 			BeginBlendMode(BlendMode.AddColors);
 			Rectangle src = new Rectangle(0, 0, 1024, 1024);
@@ -519,6 +520,30 @@ namespace game3d
 			EndBlendMode();
 
 
+		}
+
+		// the shader path: each live explosion (and live smoke, i%8 == 7) behind to front, its model facing the camera, frames 0-63 of the 8x8 sheet through shaderframe
+		public static void drawshaded(Camera3D camera)
+		{
+			for (int i = 0; i < 8; i++)
+			{
+				explosion e = explosionarray[i];
+				Ground.setuniforms(e.shader, camera, e.viewMatrix, e.projectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+			}
+			Matrix4x4 facing = MatrixInvert(GetCameraMatrix(camera));
+			facing.M14 = 0;
+			facing.M24 = 0;
+			facing.M34 = 0;
+			int[] sorted = QuickSort(Array.FindAll(orderarray, i => explosionarray[i].animframe >= 0 && explosionarray[i].animframe < 64 && (i % 8 != 7 || explosionarray[i].issmoke > 0)));
+			for (int j = 0; j < sorted.Length; j++)
+			{
+				explosion e = explosionarray[sorted[j]];
+				float sc = 4 * e.size;
+				SetShaderValue(e.shader, e.shaderframe, (int)e.animframe, ShaderUniformDataType.Int);
+				BeginBlendMode(sorted[j] % 8 == 7 ? BlendMode.Alpha : BlendMode.AddColors);
+				Ground.drawmodel(e.model, e.shader, e.modelMatrix, MatrixMultiply(MatrixMultiply(MatrixScale(sc, sc, sc), facing), MatrixTranslate(e.x * e.scale, e.y * e.scale, e.z * e.scale)), Color.White);
+				EndBlendMode();
+			}
 		}
 
 		public static void updateexplosions()

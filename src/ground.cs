@@ -145,6 +145,53 @@ namespace game3d
 
         }
 
+        // the per-frame uniforms of a shader, by the locations it stored (-1 where it has none)
+        public static void setuniforms(Shader s, Camera3D camera, int view, int projection, int eye, int fog, int r, int g, int b, int a, int nightloc, int snow, int ao)
+        {
+            SetShaderValueMatrix(s, view, GetCameraMatrix(camera));
+            SetShaderValueMatrix(s, projection, Rlgl.GetMatrixProjection());
+            SetShaderValue(s, eye, camera.Position, ShaderUniformDataType.Vec3);
+            SetShaderValue(s, fog, GameUI.groundfog, ShaderUniformDataType.Int);
+            SetShaderValue(s, r, GameUI.fogr, ShaderUniformDataType.Float);
+            SetShaderValue(s, g, GameUI.fogg, ShaderUniformDataType.Float);
+            SetShaderValue(s, b, GameUI.fogb, ShaderUniformDataType.Float);
+            SetShaderValue(s, a, GameUI.foga, ShaderUniformDataType.Float);
+            SetShaderValue(s, nightloc, Program.nighttime, ShaderUniformDataType.Float);
+            SetShaderValue(s, snow, GameUI.snowing, ShaderUniformDataType.Float);
+            SetShaderValue(s, ao, Program.ambientocclusion, ShaderUniformDataType.Int);
+        }
+
+        // scale, then turn by angle (radians) about y, then move to pos
+        public static Matrix4x4 transform(Vector3 pos, float angle, float sc)
+        {
+            return Raymath.MatrixMultiply(Raymath.MatrixMultiply(Raymath.MatrixScale(sc, sc, sc), Raymath.MatrixRotateY(angle)), Raymath.MatrixTranslate(pos.X, pos.Y, pos.Z));
+        }
+
+        // draws each mesh of a model with a transform, which its shader also gets as modelMatrix
+        public static void drawmodel(Model m, Shader s, int modelloc, Matrix4x4 t, Color tint)
+        {
+            SetShaderValueMatrix(s, modelloc, t);
+            m.Transform = t;
+            DrawModel(m, Vector3.Zero, 1, tint);
+        }
+
+        // sky, ground and, when on, the ground fog layer
+        public static void draw(Camera3D camera)
+        {
+            setuniforms(skyshader, camera, skyviewMatrix, skyprojectionMatrix, -1, -1, skyfogr, skyfogg, skyfogb, skyfoga, skynight, -1, -1);
+            setuniforms(shader, camera, viewMatrix, projectionMatrix, eyepos, groundfog, fogr, fogg, fogb, foga, night, snowing, ambientocclusion);
+            setuniforms(fogshader, camera, fogviewMatrix, fogprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, fogsnowing, fogambientocclusion);
+            Matrix4x4 t = transform(position, 0, scale);
+            drawmodel(skymodel, skyshader, skymodelMatrix, transform(camera.Position, 0, scale), Color.White);
+            drawmodel(model, shader, modelMatrix, t, Color.White);
+            if (GameUI.groundfog != 0)
+            {
+                BeginBlendMode(BlendMode.Alpha);
+                drawmodel(fogmodel, fogshader, fogmodelMatrix, t, Color.White);
+                EndBlendMode();
+            }
+        }
+
         public static int useshader = 1;
         public static int shadertex0;
         public static int shadertex1;

@@ -486,6 +486,34 @@ Audio.PlayUnitSound(17,17);
 
 
 
+        // the ground lasers (onground 1) and bombardment rockets (onground 2) that drawall leaves out, along their direction
+        public static void drawground(Camera3D camera)
+        {
+            Ground.setuniforms(rshader, camera, rviewMatrix, rprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, rambient);
+            Ground.setuniforms(gshader, camera, gviewMatrix, gprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, gambient);
+            Raylib.BeginBlendMode(BlendMode.Additive);
+            for (int i = 0; i < maxlaser; i++)
+            {
+                if (laserarray[i].lifetime > 0 && laserarray[i].onground >= 1)
+                {
+                    Vector3 direction = Raymath.Vector3Normalize(laserarray[i].direction);
+                    Vector3 axis = Raymath.Vector3Normalize(Raymath.Vector3CrossProduct(new Vector3(0, 1, 0), direction));
+                    Vector3 up = Raymath.Vector3CrossProduct(direction, axis);
+                    Matrix4x4 m4 = new Matrix4x4(axis.X, up.X, direction.X, 0, axis.Y, up.Y, direction.Y, 0, axis.Z, up.Z, direction.Z, 0, 0, 0, 0, 1);
+                    Matrix4x4 t = Raymath.MatrixMultiply(m4, Raymath.MatrixTranslate(laserarray[i].position.X, laserarray[i].position.Y, laserarray[i].position.Z));
+                    if (laserarray[i].race == 1)
+                    {
+                        Ground.drawmodel(rmodel, rshader, rmodelMatrix, t, Color.White);
+                    }
+                    else
+                    {
+                        Ground.drawmodel(gmodel, gshader, gmodelMatrix, t, Color.White);
+                    }
+                }
+            }
+            Raylib.EndBlendMode();
+        }
+
         public static int SMOKETRAIL = 0;
 
         public static float delta = 1;

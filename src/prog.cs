@@ -605,6 +605,27 @@ namespace game3d
             }
 
         }
+        // the standing buildings (0 is not assigned) at the scale RTSInput picks them by, and the base marker of a selected one
+        public static void draw(Camera3D camera)
+        {
+            float sc = 6.375f;
+            Ground.setuniforms(cshader, camera, cviewMatrix, cprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+            for (int i = 1; i < maxbuildings; i++)
+            {
+                Building b = buildingarray[i];
+                if (b.hp <= 0)
+                {
+                    continue;
+                }
+                Ground.setuniforms(b.shader, camera, b.viewMatrix, b.projectionMatrix, b.eyepos, b.groundfog, b.fogr, b.fogg, b.fogb, b.foga, b.night, -1, b.ambientocclusion);
+                Ground.drawmodel(b.model, b.shader, b.modelMatrix, Ground.transform(new Vector3(b.x, b.y, b.z), 0, sc), Color.White);
+                if (b.selected != 0)
+                {
+                    Ground.drawmodel(cmodel, cshader, cmodelMatrix, Ground.transform(new Vector3(b.x + b.offx * sc, 0.01f, b.z + b.offz * sc), 0, sc), Color.White);
+                }
+            }
+        }
+
         public static void initbuildings()
         {
             PrepareCircle();
@@ -806,6 +827,24 @@ namespace game3d
             }
             Raylib.SetShaderValueTexture(shader, shadertex0, diffuse);
             Raylib.SetShaderValueTexture(shader, shadertex1, specular);
+        }
+
+        // the razor wire and tank traps in use (hp > 0 and not ruined below ground)
+        public static void draw(Camera3D camera)
+        {
+            for (int i = 0; i < 2; i++) // the two kinds share a shader each
+            {
+                Obstacle o = obstaclearray[i];
+                Ground.setuniforms(o.shader, camera, o.viewMatrix, o.projectionMatrix, o.eyepos, o.groundfog, o.fogr, o.fogg, o.fogb, o.foga, o.night, -1, o.ambientocclusion);
+            }
+            for (int j = 0; j < maxobstacles; j++)
+            {
+                Obstacle o = obstaclearray[orderarray[j]];
+                if (o.hp > 0 && o.y > 0)
+                {
+                    Ground.drawmodel(o.model, o.shader, o.modelMatrix, Ground.transform(new Vector3(o.x, o.y, o.z), o.angle, scale), Color.White);
+                }
+            }
         }
 
         public static void initobstacles()

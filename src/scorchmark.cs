@@ -191,6 +191,29 @@ break;
 }
 	}
 
+		// scorch marks in use (y >= 0) lifted by their offy, and the orbital bombers while over the field
+		public static void draw(Camera3D camera)
+		{
+			Ground.setuniforms(cshader, camera, cviewMatrix, cprojectionMatrix, -1, cgroundfog, cfogr, cfogg, cfogb, cfoga, cnight, -1, -1);
+			Ground.setuniforms(bshader, camera, bviewMatrix, bprojectionMatrix, -1, bgroundfog, bfogr, bfogg, bfogb, bfoga, bnight, -1, -1);
+			Raylib.BeginBlendMode(BlendMode.Alpha);
+			for (int i = 0; i <= maxcreated; i++)
+			{
+				if (scorches[i].y >= 0)
+				{
+					Ground.drawmodel(cmodel, cshader, cmodelMatrix, Ground.transform(new Vector3(scorches[i].x, scorches[i].y + scorches[i].offy, scorches[i].z), scorches[i].angle, scorches[i].scale), Color.White);
+				}
+			}
+			Raylib.EndBlendMode();
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(bombers[i].position.X) <= 1010 && Math.Abs(bombers[i].position.Z) <= 1010)
+				{
+					Ground.drawmodel(bmodel, bshader, bmodelMatrix, Ground.transform(bombers[i].position, bombers[i].angle, bombers[i].scale), Color.White);
+				}
+			}
+		}
+
 		public static unsafe void init()
 		{
 			random=new Random();

@@ -434,6 +434,28 @@ namespace game3d
 			}//END OUTER LOOP
 		}//END updatesmoke
 
+		// smoke puffs behind to front (QuickSort puts the farthest emitter first), fading with their lifetime
+		public static void draw(Camera3D camera)
+		{
+			Ground.setuniforms(cshader, camera, cviewMatrix, cprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+			smoke[] sorted = QuickSort(Array.FindAll(smokes, e => e.maxpi > 0));
+			Raylib.BeginBlendMode(BlendMode.Alpha);
+			for (int i = 0; i < sorted.Length; i++)
+			{
+				smoke s = sorted[i];
+				for (int j = 0; j < s.maxpi; j++)
+				{
+					if (s.lifetime[j] > 0)
+					{
+						float alpha = s.lifetime[j] / 180f;
+						Raylib.SetShaderValue(cshader, calpha, alpha, ShaderUniformDataType.Float);
+						Ground.drawmodel(cmodel, cshader, cmodelMatrix, Ground.transform(new Vector3(s.x[j], s.y[j], s.z[j]), 0, s.scale), Raylib.ColorAlpha(Color.White, alpha));
+					}
+				}
+			}
+			Raylib.EndBlendMode();
+		}
+
 		public static unsafe void init()
 		{
 			random=new Random();

@@ -29,6 +29,16 @@ namespace game3d
             }
         }
 
+        // the dead lying on the field: their unit's model at its death frame
+        public static void draw(Camera3D camera)
+        {
+            for (int i = 0; i < maxbodies; i++)
+            {
+                Unit u = Unit.unitarray[deadbodies[i].uid];
+                Ground.drawmodel(u.model[deadbodies[i].animframe], u.shader, u.modelMatrix, Ground.transform(new Vector3(deadbodies[i].x, deadbodies[i].y, deadbodies[i].z), deadbodies[i].angle, Unit.GetUnitScale(deadbodies[i].uid)), Color.White);
+            }
+        }
+
         public static void init()
         {
             deadbodies = new bodies[maxbodies];

@@ -198,6 +198,19 @@ namespace game3d
             }
         }
 
+        // live debris pieces, model by index, on the ground or in space
+        public static void draw(Camera3D camera)
+        {
+            Ground.setuniforms(shader, camera, viewMatrix, projectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, ambient);
+            for (int i = 0; i < maxdebris; i++)
+            {
+                if (debrisarray[i].lifetime > 0 && debrisarray[i].inspace == (Program.gamestate == Program.SPACEBATTLE ? 1 : 0))
+                {
+                    Ground.drawmodel(model[i % 12], shader, modelMatrix, Ground.transform(debrisarray[i].position, 0, debrisarray[i].scm), Color.White);
+                }
+            }
+        }
+
         public static void init()
         {
 

@@ -13,6 +13,21 @@ namespace game3d
         public static float[] vz = new float[11];
         public static float[] vy = new float[11];
 
+        // the friendly ships flying over the battlefield, turned along their course, at ship scale
+        public static void draw(Camera3D camera)
+        {
+            for (int i = 0; i < 11; i++)
+            {
+                if ((i < 3 && x[i] < 3000) || airstrike[i] != 0)
+                {
+                    ship s = ship.shiparray[id[i]];
+                    float angle = i < 3 ? (float)Math.Atan2(3, 1) : (float)Math.Atan2(vx[i], vz[i]);
+                    Ground.setuniforms(s.shader, camera, s.viewMatrix, s.projectionMatrix, s.eyepos, -1, -1, -1, -1, -1, s.night, -1, s.ambientocclusion);
+                    Ground.drawmodel(s.model, s.shader, s.modelMatrix, Ground.transform(new System.Numerics.Vector3(x[i], y[i], z[i]), angle, s.scale), Color.White);
+                }
+            }
+        }
+
         public static void ReInit()
         {
             for (int i = 0; i < 3; i++)

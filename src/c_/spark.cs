@@ -189,6 +189,26 @@ namespace game3d
         }
 
 
+        // the live sparks of every emitter, fading with their lifetime
+        public static void draw(Camera3D camera)
+        {
+            Ground.setuniforms(cshader, camera, cviewMatrix, cprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+            BeginBlendMode(BlendMode.Additive);
+            for (int n = 0; n < highest; n++)
+            {
+                for (int i = 0; i < sparks[n].maxpi; i++)
+                {
+                    if (sparks[n].lifetime[i] > 0)
+                    {
+                        float alpha = sparks[n].lifetime[i] / 120.0f;
+                        SetShaderValue(cshader, calpha, alpha, ShaderUniformDataType.Float);
+                        Ground.drawmodel(cmodel, cshader, cmodelMatrix, Ground.transform(new Vector3(sparks[n].x[i], sparks[n].y[i], sparks[n].z[i]), 0, sparks[n].scale), ColorAlpha(Color.White, alpha));
+                    }
+                }
+            }
+            EndBlendMode();
+        }
+
         public static unsafe void init()
         {
             random = new Random();

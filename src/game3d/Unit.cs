@@ -504,6 +504,56 @@ namespace game3d
         }
 
 
+        // living units and animals: model[frame] with aframe reduced as RTSInput's picking reduces it, with drop shadow, selection circle and shield
+        public static void draw(Camera3D camera)
+        {
+            Ground.setuniforms(cshader, camera, cviewMatrix, cprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+            Ground.setuniforms(csshader, camera, csviewMatrix, csprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+            Ground.setuniforms(sshader, camera, sviewMatrix, sprojectionMatrix, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+            uint lastshader = 0;
+            for (int i = 0; i < maxunits + maxanimals; i++)
+            {
+                Unit u = i < maxunits ? unitarray[i] : animals[i - maxunits];
+                if (u.hp <= 0)
+                {
+                    continue;
+                }
+                int aframe2 = (int)u.aframe;
+                float sc = 7.5f; // GetUnitScale's base scale, for animals
+                if (i < maxunits)
+                {
+                    sc = GetUnitScale(i);
+                    if (u.shiptype == 1)
+                    {
+                        if (aframe2 > 920 && aframe2 < 1020) aframe2 -= aframe2 % 10;
+                        if (aframe2 >= 465 && aframe2 <= 520) aframe2 -= aframe2 % 5;
+                    }
+                    if (u.shiptype == 11 && aframe2 > 10 && aframe2 < 90) aframe2 -= aframe2 % 5;
+                    if (u.shiptype == 21 && aframe2 > 920 && aframe2 < 1010) aframe2 -= aframe2 % 10;
+                    if (u.shiptype == 2 || u.shiptype == 4 || u.shiptype == 12) aframe2 = 0;
+                }
+                if (u.shader.Id != lastshader) // units of a type share a shader
+                {
+                    Ground.setuniforms(u.shader, camera, u.viewMatrix, u.projectionMatrix, u.eyepos, u.groundfog, u.fogr, u.fogg, u.fogb, u.foga, u.night, -1, u.ambientocclusion);
+                    lastshader = u.shader.Id;
+                }
+                Vector3 ground = new Vector3(u.x, 0.01f, u.z);
+                Vector3 at = new Vector3(u.x, u.y + u.offy, u.z);
+                Ground.drawmodel(csmodel, csshader, csmodelMatrix, Ground.transform(ground, 0, sc), Color.White);
+                Ground.drawmodel(u.model[aframe2], u.shader, u.modelMatrix, Ground.transform(at, u.angle, sc), Color.White);
+                if (u.selected != 0)
+                {
+                    Ground.drawmodel(cmodel, cshader, cmodelMatrix, Ground.transform(ground, 0, sc), Color.White);
+                }
+                if (u.shieldon > 0)
+                {
+                    Raylib.BeginBlendMode(BlendMode.Additive);
+                    Ground.drawmodel(smodel, sshader, smodelMatrix, Ground.transform(at, u.angle, sc), Color.White);
+                    Raylib.EndBlendMode();
+                }
+            }
+        }
+
         public unsafe static void PrepareCircle() //make circle model
         {
             cdiffuse = Program.atlas_diffuse;

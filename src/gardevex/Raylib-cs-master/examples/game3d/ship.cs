@@ -814,6 +814,18 @@ namespace game3d {
             rotationmatrix = new Matrix4x4(xaxis.X, yaxis.X, zaxis.X, 0f, xaxis.Y, yaxis.Y, zaxis.Y, 0f, xaxis.Z, yaxis.Z, zaxis.Z, 0f, 0f, 0f, 0f, 1f);
         }
 
+        // the living ships in space: hull scaled by scale, turned to rotationmatrix, at their position scaled by scale (where their lasers start)
+        public static void draw(Camera3D camera) {
+            if (Program.gamestate != Program.SPACEBATTLE) return;
+            for (int j = 0; j < maxships; j++) {
+                ship s = shiparray[orderarray[j]];
+                if (s.hp <= 0) continue;
+                Ground.setuniforms(s.shader, camera, s.viewMatrix, s.projectionMatrix, s.eyepos, -1, -1, -1, -1, -1, s.night, -1, s.ambientocclusion);
+                Matrix4x4 t = MatrixMultiply(MatrixMultiply(MatrixScale(s.scale, s.scale, s.scale), s.rotationmatrix), MatrixTranslate(s.x * s.scale, s.y * s.scale, s.z * s.scale));
+                Ground.drawmodel(s.model, s.shader, s.modelMatrix, t, Color.White);
+            }
+        }
+
         public static void initships() {
             if (random == null) {
                 random = new Random();
