@@ -161,10 +161,10 @@ namespace game3d
             SetShaderValue(s, ao, Program.ambientocclusion, ShaderUniformDataType.Int);
         }
 
-        // scale, then turn by angle (radians) about y, then move to pos
+        // scale, then turn by angle (radians) about y, then move to pos; transposed into raylib's layout (as Raymath.MatrixRotateY/MatrixTranslate give it)
         public static Matrix4x4 transform(Vector3 pos, float angle, float sc)
         {
-            return Raymath.MatrixMultiply(Raymath.MatrixMultiply(Raymath.MatrixScale(sc, sc, sc), Raymath.MatrixRotateY(angle)), Raymath.MatrixTranslate(pos.X, pos.Y, pos.Z));
+            return Matrix4x4.Transpose(Matrix4x4.CreateScale(sc) * Matrix4x4.CreateRotationY(angle) * Matrix4x4.CreateTranslation(pos));
         }
 
         // draws each mesh of a model with a transform, which its shader also gets as modelMatrix
