@@ -93,6 +93,9 @@ namespace game3d.Tests
             s.x = 0;
             s.y = 0;
             s.z = -60 / s.scale;
+            s.vx = 1; // a heading off the z axis: rotationmatrix is flat for a ship flying straight along z
+            s.vy = 1;
+            s.vz = 1;
             Func<Vector3> shipat = () => new Vector3(s.x * s.scale, s.y * s.scale, s.z * s.scale);
             Assert.Equal(1, drawnat(shipat));
             s.hp = 0;
