@@ -86,6 +86,7 @@ namespace game3d.Tests
             Program.briefingframe = 0;
             Program.gamestate = Program.SPACEBATTLE;
             Model m = cube();
+            Program.followi = 0; // the space camera follows it
             ship s = ship.shiparray[0];
             Model kept = s.model;
             s.model = m;
