@@ -26,7 +26,8 @@ dotnet publish "$project" -c Release -r linux-x64 --self-contained -o "$out"
 
 run=("$PWD/$out/$exe")
 if [ "$arch" != x86_64 ]; then
-  export DOTNET_EnableWriteXorExecute=0
+  # Mesa's software renderer draws on the main thread: one fewer thread for qemu-user to run
+  export DOTNET_EnableWriteXorExecute=0 LP_NUM_THREADS=0
   run=(qemu-x86_64 -L / "${run[@]}")
 fi
 [ -n "${DISPLAY:-}" ] || run=(xvfb-run -a -s "-screen 0 1280x720x24" "${run[@]}")
