@@ -18,9 +18,9 @@ if ! dpkg -s $libs $tools > /dev/null 2>&1; then
 fi
 
 if [ "${1:-}" = test ]; then
-  project=tests/game3d.Tests.csproj exe=game3d.Tests out=out/tests
+  project=tests/game3d.Tests.csproj exe=game3d.Tests out=out/tests args=-verbose # names each test as it starts and ends
 else
-  project=src/game3d.csproj exe=conflict3049 out=out/game
+  project=src/game3d.csproj exe=conflict3049 out=out/game args=
 fi
 dotnet publish "$project" -c Release -r linux-x64 --self-contained -o "$out"
 
@@ -33,4 +33,4 @@ fi
 [ -n "${DISPLAY:-}" ] || run=(xvfb-run -a -s "-screen 0 1280x720x24" "${run[@]}")
 [ -e /proc/asound/card0 ] || export ALSA_CONFIG_PATH="$PWD/stubs/asound.conf"
 cd "$out"
-"${run[@]}"
+"${run[@]}" $args
