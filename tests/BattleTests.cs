@@ -14,6 +14,7 @@ namespace game3d.Tests
 
         public Game()
         {
+            Raylib.SetTraceLogLevel(TraceLogLevel.Warning); // raylib's info lines would bury the test results in the log
             Program.init();
             Program.frame();
             startstate = Program.gamestate;
@@ -41,6 +42,8 @@ namespace game3d.Tests
             Program.gamestate = Program.MENU;
             Program.inprogress = 0;
             clickmenu(GameUI.play_x + 10, GameUI.play_y + 10);
+            Raylib.BeginDrawing(); // the battle's first frame times this empty one, not the whole start of the battle
+            Raylib.EndDrawing();
         }
     }
 

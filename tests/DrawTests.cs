@@ -57,6 +57,7 @@ namespace game3d.Tests
             tank.hp = tank.basehp;
             tank.x = 0;
             tank.z = -60;
+            InputTests.jumpto(tank.x, tank.z);
             Func<Vector3> tankat = () => new Vector3(tank.x, tank.y + tank.offy, tank.z);
             Assert.Equal(1, drawnat(tankat));
             tank.hp = 0;
@@ -67,6 +68,7 @@ namespace game3d.Tests
             Building b = Building.buildingarray[1];
             kept = b.model;
             b.model = m;
+            InputTests.jumpto(b.x, b.z);
             Func<Vector3> buildingat = () => new Vector3(b.x, b.y, b.z);
             Assert.Equal(1, drawnat(buildingat));
             b.hp = 0;

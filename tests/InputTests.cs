@@ -26,14 +26,17 @@ namespace game3d.Tests
             Raylib.EndDrawing();
         }
 
-        // on screen above the HUD (minimap, panels), where a click reaches the world
-        static bool onscreen(Vector3 p, Camera3D cam)
+        // the camera jumps to look at x,z, as a click on the minimap asks
+        public static void jumpto(float x, float z)
         {
-            Vector2 s = Raylib.GetWorldToScreen(p, cam);
-            return s.X > 50 && s.X < Program.resx - 50 && s.Y > 75 && s.Y < GameUI.RescaleY(700);
+            GameUI.cameramoveto = 1;
+            GameUI.cameramovetox = x;
+            GameUI.cameramovetoz = z;
+            Program.camerashake = 0;
+            center();
         }
 
-        static void center()
+        public static void center()
         {
             step(Program.resx / 2, Program.resy / 2);
         }
@@ -59,9 +62,10 @@ namespace game3d.Tests
         public void A_click_selects_a_player_unit_a_drag_selects_several_and_a_right_click_orders_a_walk_there()
         {
             newbattle();
-            Camera3D cam = Program.audiocamera;
-            Unit u = Array.Find(Unit.unitarray, v => v.race == 1 && v.hp > 0 && v.shiptype == 1 && onscreen(v.pos, cam) && onscreen(v.pos + new Vector3(60, 0, 60), cam));
+            Unit u = Array.Find(Unit.unitarray, v => v.race == 1 && v.hp > 0 && v.shiptype == 1);
             int id = Array.IndexOf(Unit.unitarray, u);
+            jumpto(u.x, u.z);
+            Camera3D cam = Program.audiocamera;
             Vector2 s = Raylib.GetWorldToScreen(u.pos, cam);
             step(s.X, s.Y - 25, 1, 1, 1);
             Assert.Equal(new[] { id }, RTSInput.selectedunits);
