@@ -106,11 +106,7 @@ namespace game3d.Tests
             GameUI.NoMoveCam = 1;
             step(0, Program.resy / 2);
             Assert.Equal(t, Program.camtarget);
-            GameUI.cameramoveto = 1;
-            GameUI.cameramovetox = 100;
-            GameUI.cameramovetoz = -200;
-            Program.camerashake = 0;
-            center();
+            jumpto(100, -200);
             Assert.Equal(new Vector3(100, 0, -200), Program.audiocamera.Target);
             Assert.Equal(0, GameUI.cameramoveto);
             leave();
