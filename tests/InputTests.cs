@@ -9,7 +9,7 @@ namespace game3d.Tests
     public class InputTests
     {
         // one battle frame with the mouse at screen pixel sx,sy and the given buttons, as readmouse() would set them
-        static void step(float sx, float sy, int lpress = 0, int ldown = 0, int lclick = 0, int rclick = 0)
+        public static void step(float sx, float sy, int lpress = 0, int ldown = 0, int lclick = 0, int rclick = 0)
         {
             Raylib.SetMousePosition((int)sx, (int)sy);
             GameUI.mx = (int)sx * 1920 / Program.resx;
@@ -47,6 +47,7 @@ namespace game3d.Tests
             Game.play();
             Program.briefingframe = 0;
             Program.camerashake = 0;
+            RTSInput.mousestate = 0; // no drag left over from another test: the next frame starts one where the mouse is
             center();
         }
 
@@ -77,6 +78,8 @@ namespace game3d.Tests
             Assert.InRange(u.ordertoz, to.Z - 5, to.Z + 5);
             Assert.Equal(GameUI.TARGETMOVE, GameUI.targettype);
             float before = Vector2.Distance(new Vector2(u.x, u.z), new Vector2(to.X, to.Z));
+            Raylib.BeginDrawing(); // the walk's first frame times this empty one, not the right click's slow frame (seconds under qemu)
+            Raylib.EndDrawing();
             for (int f = 0; f < 30; f++)
             {
                 center();
@@ -159,11 +162,11 @@ namespace game3d.Tests
         public void The_menu_button_suspends_the_battle_and_play_resumes_the_same_one()
         {
             newbattle();
-            int bx = GameUI.RescaleX(GameUI.menu_x + 10), by = GameUI.RescaleY(GameUI.menu_y + 10);
+            int bx = GameUI.RescaleX(GameUI.menu_x + 10), by = GameUI.RescaleY(GameUI.menu_y2 + 50);
             // pressed on the button, dragged into a selection box and released back on it: no exit
             step(bx, by);
             step(bx, by, 1, 1);
-            step(bx - 300, by - 300, 0, 1);
+            step(bx - 300, by + 300, 0, 1);
             step(bx, by, 0, 0, 1);
             Assert.Equal(1, GameUI.NoExitToMenu);
             Assert.Equal(Program.GROUNDBATTLE, Program.gamestate);

@@ -22,10 +22,16 @@ namespace game3d.Tests
             GameUI.lclick = 0;
         }
 
+        // a left click at the building's base, through the battle's own frame handling
         static void selectbuilding(int i)
         {
-            RTSInput.selectedunits = null;
-            Building.buildingarray[i].selected = 1;
+            Building b = Building.buildingarray[i];
+            Program.briefingframe = 0;
+            InputTests.jumpto(b.x, b.z);
+            Vector2 s = Raylib.GetWorldToScreen(new Vector3(b.x, b.y, b.z), Program.audiocamera);
+            InputTests.step(s.X, s.Y, 1, 1, 1);
+            Assert.Equal(1, b.selected);
+            Assert.Null(RTSInput.selectedunits);
         }
 
         static void leave()
@@ -144,12 +150,16 @@ namespace game3d.Tests
             Unit.unitarray[j].pos = new Vector3(Unit.unitarray[j].x, 0, Unit.unitarray[j].z);
             Unit.unitarray[k].pos = new Vector3(Unit.unitarray[k].x, 0, Unit.unitarray[k].z);
             RTSInput.selectedunits = new int[] { k };
-            clickpanel(GameUI.sergeant_x, GameUI.sergeant_y);
+            // pressed and released on Sergeant in battle frames, where the Menu button lay before it moved to menu_y2
+            InputTests.step(GameUI.RescaleX(1700), GameUI.RescaleY(850), 1, 1);
+            InputTests.step(GameUI.RescaleX(1700), GameUI.RescaleY(850), 0, 0, 1);
+            Assert.Equal(Program.GROUNDBATTLE, Program.gamestate);
             Assert.Equal(3, Unit.unitarray[k].soldiertype);
             Assert.Equal("Sgt.", Unit.unitarray[k].rank);
             Assert.Equal(k, Unit.unitarray[j].leader);
 
-            // no medic before the Medical research is released
+            // no medic before the Medical research is released (the first battle's start alone can take a minute under qemu)
+            Program.gametimer.Restart();
             Assert.Equal(0, Program.IsReleased(1, 5, Program.gametimer.ElapsedMilliseconds));
             RTSInput.selectedunits = new int[] { j };
             clickpanel(GameUI.medic_x, GameUI.medic_y);
