@@ -28,6 +28,14 @@ namespace game3d.Tests
             Building b = Building.buildingarray[i];
             Program.briefingframe = 0;
             InputTests.jumpto(b.x, b.z);
+            // a unit of yours takes a click before a building does: those standing at its base step aside
+            foreach (Unit u in Unit.unitarray)
+            {
+                if (u.race == 1 && u.hp > 0 && Math.Abs(u.x - b.x) < 100 && Math.Abs(u.z - b.z) < 100)
+                {
+                    u.x = b.x + 150;
+                }
+            }
             Vector2 s = Raylib.GetWorldToScreen(new Vector3(b.x, b.y, b.z), Program.audiocamera);
             InputTests.step(s.X, s.Y, 1, 1, 1);
             Assert.Equal(1, b.selected);
