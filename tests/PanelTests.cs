@@ -27,6 +27,7 @@ namespace game3d.Tests
         {
             Building b = Building.buildingarray[i];
             Program.briefingframe = 0;
+            RTSInput.mousestate = 0; // no drag left by a click that a panel button took: it would box-select units too
             InputTests.jumpto(b.x, b.z);
             // a unit of yours takes a click before a building does: those standing at its base step aside
             foreach (Unit u in Unit.unitarray)
