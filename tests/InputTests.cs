@@ -41,13 +41,13 @@ namespace game3d.Tests
             step(Program.resx / 2, Program.resy / 2);
         }
 
-        static void newbattle()
+        public static void newbattle()
         {
             Program.substate = 0;
             Game.play();
             Program.briefingframe = 0;
             Program.camerashake = 0;
-            RTSInput.mousestate = 0; // no drag left over from another test: the next frame starts one where the mouse is
+            RTSInput.mousestate = 0; // no drag left by a click that a button took: the next frame starts one where the mouse is
             center();
         }
 

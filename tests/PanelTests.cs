@@ -26,8 +26,6 @@ namespace game3d.Tests
         static void selectbuilding(int i)
         {
             Building b = Building.buildingarray[i];
-            Program.briefingframe = 0;
-            RTSInput.mousestate = 0; // no drag left by a click that a panel button took: it would box-select units too
             InputTests.jumpto(b.x, b.z);
             // a unit of yours takes a click before a building does: those standing at its base step aside
             foreach (Unit u in Unit.unitarray)
@@ -70,7 +68,7 @@ namespace game3d.Tests
         [Fact]
         public void Infantry_queued_at_the_barracks_is_trained_after_its_build_time_while_the_barracks_stands()
         {
-            Game.play();
+            InputTests.newbattle();
             selectbuilding(Building.BARRACKS);
             int slot = Array.FindIndex(Unit.unitarray, u => u.race == 1 && u.hp <= 0 && u.shiptype == 1);
             clickpanel(GameUI.bi_x, GameUI.bi_y);
@@ -103,7 +101,7 @@ namespace game3d.Tests
         [Fact]
         public void An_airstrike_is_refused_while_isairstrikeallowed_says_no()
         {
-            Game.play();
+            InputTests.newbattle();
             selectbuilding(Building.AIRTRAFFICCONTROL);
             int fighter = Array.FindIndex(ship.shiparray, 1, s => s.race == 1 && s.shiptype == 2);
             ship.shiparray[fighter].hp = ship.shiparray[fighter].basehp;
