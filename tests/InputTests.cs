@@ -47,7 +47,6 @@ namespace game3d.Tests
             Game.play();
             Program.briefingframe = 0;
             Program.camerashake = 0;
-            RTSInput.mousestate = 0; // no drag left by a click that a button took: the next frame starts one where the mouse is
             center();
         }
 

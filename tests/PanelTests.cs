@@ -99,6 +99,31 @@ namespace game3d.Tests
         }
 
         [Fact]
+        public void After_a_click_that_a_panel_button_takes_the_next_click_drags_no_box_from_that_button()
+        {
+            InputTests.newbattle();
+            selectbuilding(Building.BARRACKS);
+            Building b = Building.buildingarray[Building.BARRACKS];
+            Vector2 at = Raylib.GetWorldToScreen(new Vector3(b.x, b.y, b.z), Program.audiocamera);
+            Vector2 button = new Vector2(GameUI.RescaleX(GameUI.bi_x + 10), GameUI.RescaleY(GameUI.bi_y + 10));
+            // a soldier of yours stands on screen between the Infantry button and the barracks' base
+            Vector2 between = (at + button) / 2;
+            Unit u = Unit.unitarray[freesoldier(-1)];
+            u.x = RTSInput.ScreenToWorldX(Program.audiocamera, between.X, between.Y);
+            u.z = RTSInput.ScreenToWorldZ(Program.audiocamera, between.X, between.Y);
+            InputTests.step(button.X, button.Y);
+            InputTests.step(button.X, button.Y, 1, 1);
+            InputTests.step(button.X, button.Y, 0, 0, 1);
+            Assert.Equal(1, GameUI.buildinfantry);
+            InputTests.step(at.X, at.Y);
+            InputTests.step(at.X, at.Y, 1, 1);
+            InputTests.step(at.X, at.Y, 0, 0, 1);
+            Assert.Null(RTSInput.selectedunits);
+            Assert.Equal(1, b.selected);
+            leave();
+        }
+
+        [Fact]
         public void An_airstrike_is_refused_while_isairstrikeallowed_says_no()
         {
             InputTests.newbattle();
