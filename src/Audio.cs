@@ -508,7 +508,7 @@ namespace game3d
             }
             if (prog > 0.925)
             {
-                SetMusicVolume(music, mvolume * (1 / prog) * Program.mfactor);
+                SetMusicVolume(music, mvolume * ((1 - prog) / 0.075f) * Program.mfactor);
             }
                 }
             }

@@ -29,6 +29,7 @@ namespace game3d
         public static void GetInput()
         {
             ypressed = 0; xpressed = 0; apressed = 0; bpressed = 0; dpad = 0; horizontal = 0; vertical = 0; turn = 0; rise = 0;
+            adown = 0; xdown = 0; ydown = 0; bdown = 0;
             AnyPressed = 0;
             id = -1;
             if (Raylib.IsGamepadAvailable(0))
@@ -158,6 +159,7 @@ namespace game3d
         public static void GetInput()
         {
             ypressed = 0; xpressed = 0; apressed = 0; bpressed = 0; dpad = 0; horizontal = 0; vertical = 0; turn = 0; rise = 0;
+            adown = 0; xdown = 0; ydown = 0; bdown = 0;
             AnyPressed = 0;
             id = -1;
             if (Raylib.IsGamepadAvailable(1))

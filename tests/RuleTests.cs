@@ -40,6 +40,17 @@ namespace game3d.Tests
         }
 
         [Fact]
+        public void A_released_gamepad_button_no_longer_reads_as_held_at_the_next_poll()
+        {
+            GamePadInput.xdown = 1;
+            GamePadInput2.bdown = 1;
+            GamePadInput.GetInput();
+            GamePadInput2.GetInput();
+            Assert.Equal(0, GamePadInput.xdown);
+            Assert.Equal(0, GamePadInput2.bdown);
+        }
+
+        [Fact]
         public void GuiFlashOnRelease_fires_once_per_release_and_again_in_a_new_game()
         {
             Assert.Equal(0, Program.GuiFlashOnRelease(1, 5, 1000));

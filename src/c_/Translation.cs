@@ -165,7 +165,7 @@ namespace game3d
 			{
 				return word;
 			}
-			if (mywords == null || enwords == null)
+			if (mywords == null || enwords == null || enwords.Length == 0)
 			{
 				return word;
 			}

@@ -887,7 +887,7 @@ return (bz2);
                         Audio.Click();
                         return;
                     }
-                    
+                    return;
                 }
             }
                     //fix selection if we've got nothing
@@ -950,7 +950,7 @@ return (bz2);
                         Unit.unitarray[id].selectiontime=3;
 				        //Audio code Here
 				        Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[id].x,Unit.unitarray[id].y,Unit.unitarray[id].z);
-				        switch (Unit.unitarray[id].shiptype%10)
+				        switch (Unit.unitarray[id].shiptype==12 ? 12 : Unit.unitarray[id].shiptype%10)
 				        {
 				        case 1:
 				        //infantry
@@ -1136,7 +1136,7 @@ return (bz2);
                      int j=0;
                      for (int i=0;i<Unit.maxunits;i++)
                      {
-	                     if (Unit.unitarray[i].shiptype==3||Unit.unitarray[i].shiptype==12)
+	                     if (Unit.unitarray[i].shiptype==3||Unit.unitarray[i].shiptype==12||Unit.unitarray[i].amode==100)
 	                     {
 		                     //do nothing
 	                     }
