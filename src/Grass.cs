@@ -95,6 +95,7 @@ namespace game3d
 
                         diffuse2 = atlasdiffuse;
                         model2 = LoadModel("media/atlas1/grassclump2_lod.obj");
+                        UnloadHelper.AddModel(model2);
                         texfile = "media/atlas1/atlasfoliage.png";
                         specfile = "";
 						objfile= "media/atlas1/grassclump2.obj";
@@ -118,7 +119,7 @@ namespace game3d
 					diffuse = grassarray[5].diffuse;
 					model = grassarray[5].model;
 
-					diffuse2 = diffuse;
+					diffuse2 = grassarray[5].diffuse2;
 					model2 = grassarray[5].model2;
 					texfile = grassarray[5].texfile;
 					specfile = grassarray[5].specfile;
@@ -791,6 +792,7 @@ namespace game3d
             UnloadHelper.AddTexture(bushdiffuse);
 
 			bush = LoadModel("media/atlas1/bushes_a.obj");
+			UnloadHelper.AddModel(bush);
 			bushshader = LoadShader("media/shaders/basicvertexshadersnowingwithcolorvariance.vs",
 				"media/shaders/diffusepixelshader_withambient_withshadow_withnoise.fs");
 			int debuglighting = GetShaderLocation(bushshader, "debuglighting");

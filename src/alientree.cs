@@ -66,10 +66,10 @@ angle=(float)random.NextDouble()*7f;
 					{
 						ptr=0;
 					}
+				}
 				alientrees[i].x=Grass.grassarray[ptr].x+random.Next(-15,15);
 				alientrees[i].z=Grass.grassarray[ptr].z+random.Next(-15,15);
            			alientrees[i].position=new Vector3(alientrees[i].x, 0, alientrees[i].z);
-				}
 			}
 
 int start=0;

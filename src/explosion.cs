@@ -75,7 +75,7 @@ namespace game3d
 			int needssorting = 0;
 			for (int i = 1; i < inarray.Length; i++)
 			{
-				if (explosionarray[inarray[i]].camdist < explosionarray[inarray[i - 1]].camdist)
+				if (explosionarray[inarray[i]].camdist > explosionarray[inarray[i - 1]].camdist)
 				{
 					needssorting = 1;// the list is not sorted
 
@@ -576,13 +576,14 @@ namespace game3d
 						}
 						explosionarray[i].sectorx = Program.GetSectorX(explosionarray[i].x, explosionarray[i].z);
 						explosionarray[i].sectorz = Program.GetSectorZ(explosionarray[i].x, explosionarray[i].z);
-						explosionarray[i].camdist = Vector3Distance(campos, explosionarray[i].epos);
+						explosionarray[i].camdist = Vector3Distance(campos, new Vector3(explosionarray[i].x, explosionarray[i].y, explosionarray[i].z));
 						if (explosionarray[i].animframe == 0)
 						{
 							explosionarray[i].issmoke++;
 							if (explosionarray[i].issmoke >= 1800)
 							{
 								explosionarray[i].issmoke = 0;
+								explosionarray[i].animframe = -100;
 							}
 						}
 					}

@@ -312,7 +312,7 @@ Audio.PlayUnitSound(17,17);
                     laserarray[i].vx = vx * scaling;
                     laserarray[i].vy = vy * scaling;
                     laserarray[i].vz = vz * scaling;
-                    laserarray[i].position = new Vector3(x, y, z);
+                    laserarray[i].position = new Vector3(laserarray[i].x, laserarray[i].y, laserarray[i].z);
                     laserarray[i].direction = new Vector3(vx, vy, vz);
                     laserarray[i].direction = Raymath.Vector3Normalize(laserarray[i].direction);
 

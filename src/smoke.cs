@@ -170,7 +170,7 @@ namespace game3d
 			int counter=0;
 			for (int i=1;i<inarray.Length;i++)
 			{
-				if (inarray[i].camdist<inarray[i-1].camdist)
+				if (inarray[i].camdist>inarray[i-1].camdist)
 				{
 					counter=1;
 					break;
@@ -323,6 +323,8 @@ namespace game3d
 							float i_vx=smokes[i].vx[newptr];
 							float i_vy=smokes[i].vy[newptr];
 							float i_vz=smokes[i].vz[newptr];
+							int i_dirt=smokes[i].dirt[newptr];
+							float i_ay=smokes[i].ay[newptr];
 					
 							smokes[i].lifetime[newptr]=smokes[i].lifetime[oldptr];
 							smokes[i].x[newptr]=smokes[i].x[oldptr];
@@ -331,6 +333,8 @@ namespace game3d
 							smokes[i].vx[newptr]=smokes[i].vx[oldptr];
 							smokes[i].vy[newptr]=smokes[i].vy[oldptr];
 							smokes[i].vz[newptr]=smokes[i].vz[oldptr];
+							smokes[i].dirt[newptr]=smokes[i].dirt[oldptr];
+							smokes[i].ay[newptr]=smokes[i].ay[oldptr];
 					
 							smokes[i].lifetime[oldptr]=i_lifetime;
 							smokes[i].x[oldptr]=i_x;
@@ -339,6 +343,8 @@ namespace game3d
 							smokes[i].vx[oldptr]=i_vx;
 							smokes[i].vy[oldptr]=i_vy;
 							smokes[i].vz[oldptr]=i_vz;
+							smokes[i].dirt[oldptr]=i_dirt;
+							smokes[i].ay[oldptr]=i_ay;
 						}//oldptr<newptr
 					}//j>1
 
@@ -409,6 +415,8 @@ namespace game3d
 						float i_vx=smokes[i].vx[newptr];
 						float i_vy=smokes[i].vy[newptr];
 						float i_vz=smokes[i].vz[newptr];
+						int i_dirt=smokes[i].dirt[newptr];
+						float i_ay=smokes[i].ay[newptr];
 					
 						smokes[i].lifetime[newptr]=smokes[i].lifetime[oldptr];
 						smokes[i].x[newptr]=smokes[i].x[oldptr];
@@ -417,6 +425,8 @@ namespace game3d
 						smokes[i].vx[newptr]=smokes[i].vx[oldptr];
 						smokes[i].vy[newptr]=smokes[i].vy[oldptr];
 						smokes[i].vz[newptr]=smokes[i].vz[oldptr];
+						smokes[i].dirt[newptr]=smokes[i].dirt[oldptr];
+						smokes[i].ay[newptr]=smokes[i].ay[oldptr];
 					
 						smokes[i].lifetime[oldptr]=i_lifetime;
 						smokes[i].x[oldptr]=i_x;
@@ -425,6 +435,8 @@ namespace game3d
 						smokes[i].vx[oldptr]=i_vx;
 						smokes[i].vy[oldptr]=i_vy;
 						smokes[i].vz[oldptr]=i_vz;
+						smokes[i].dirt[oldptr]=i_dirt;
+						smokes[i].ay[oldptr]=i_ay;
 					}
 				}
 				if (counter==0)

@@ -99,5 +99,18 @@ namespace game3d.Tests
             Assert.Equal(-10000, tank.x);
             Program.substate = 0;
         }
+
+        [Fact]
+        public void A_new_battle_places_each_alien_plant_beside_a_tree()
+        {
+            foreach (alientree t in alientree.alientrees)
+            {
+                t.x = 5000;
+                t.z = 5000;
+            }
+            alientree.ReInit();
+            alientree[] astray = Array.FindAll(alientree.alientrees, t => !Array.Exists(Grass.grassarray, g => (g.gtype == 3 || g.gtype == 6) && Math.Abs(g.x - t.x) <= 15 && Math.Abs(g.z - t.z) <= 15));
+            Assert.Empty(astray);
+        }
     }
 }

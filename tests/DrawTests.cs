@@ -44,6 +44,19 @@ namespace game3d.Tests
         }
 
         [Fact]
+        public void Smoke_is_drawn_far_to_near_whatever_order_it_comes_in()
+        {
+            smoke[] neartofar = new smoke[5];
+            for (int i = 0; i < neartofar.Length; i++)
+            {
+                neartofar[i] = new smoke();
+                neartofar[i].emitter_y = 0;
+                neartofar[i].camdist = 10 * (i + 1);
+            }
+            Assert.Equal(new float[] { 50, 40, 30, 20, 10 }, Array.ConvertAll(smoke.QuickSort(neartofar), e => e.camdist));
+        }
+
+        [Fact]
         public void A_living_unit_and_building_are_drawn_where_they_stand_and_dead_ones_are_not()
         {
             Game.play();

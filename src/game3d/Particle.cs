@@ -202,7 +202,7 @@ namespace game3d
 
             if (empty_e_slot[empty_e_index] != -1)
             {
-                o = empty_e_index;
+                o = empty_e_slot[empty_e_index];
                 empty_e_index++;
                 empty_e_index %= maxemitters;
                 if (empty_e_index == 0)
@@ -289,7 +289,7 @@ namespace game3d
 
             if (empty_p_slot[empty_p_index] != -1)
             {
-                o = empty_p_index;
+                o = empty_p_slot[empty_p_index];
                 empty_p_index++;
                 empty_p_index %= maxparticles;
                 if (empty_p_index == 0)
@@ -469,7 +469,7 @@ namespace game3d
 
             for (int i = 1; i < inarray.Length; i++)
             {
-                if (inarray[i].focus < inarray[i - 1].focus || (inarray[i].lifetime >0 && inarray[i-1].lifetime<=0))
+                if (inarray[i].focus > inarray[i - 1].focus || (inarray[i].lifetime >0 && inarray[i-1].lifetime<=0))
                 {
                     done = 1;
                     break;

@@ -151,7 +151,7 @@ namespace game3d
             int issorted = 0;
             for (int i = 1; i < inarray.Length; i++)
             {
-                if (inarray[i].camdist < inarray[i - 1].camdist)
+                if (inarray[i].camdist > inarray[i - 1].camdist)
                 {
                     issorted = 1;
                     break;
@@ -265,6 +265,7 @@ namespace game3d
             statue = LoadModel("media/objects/statue.obj");
             UnloadHelper.AddModel(bush);
             UnloadHelper.AddModel(bush2);
+            UnloadHelper.AddModel(statue);
             UnloadHelper.AddModel(model);
             shader = LoadShader("media/shaders/simpleshader.vs", "media/shaders/simpleshader.fs");
             UnloadHelper.AddShader(shader);
