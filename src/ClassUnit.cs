@@ -582,8 +582,8 @@ partial class Unit
                         UnloadHelper.AddTexture(diffuse);
                         specular=LoadTexture("media/boss/specular.png");
                         UnloadHelper.AddTexture(specular);
-						texfile="media/bossmech/diffuse.png";
-						specfile="media/bossmech/specular.png";
+						texfile="media/boss/diffuse.png";
+						specfile="media/boss/specular.png";
 					}
 
 	                for(int i=0;i<3000;i++)
@@ -591,7 +591,7 @@ partial class Unit
 	                    if(animframes[i]==1)
 	                    {
 	                        model[i]=LoadModel("media/boss/_bossmech_"+i+".obj");
-							objfile[i]="media/bossmech/"+i+".obj";
+							objfile[i]="media/boss/_bossmech_"+i+".obj";
 							vertices[i] = new UnitVertices("media/boss/_bossmech_"+i+".obj",shiptype,race);
                             UnloadHelper.AddModel(model[i]);
 	                    }
@@ -844,6 +844,10 @@ partial class Unit
 			    unsafe{SetShaderValueV(shader,debuglighting,&xdebuglighting,ShaderUniformDataType.Int,1);}
 			    UnloadHelper.AddShader(shader);
             }
+            else if(id>0)
+            {
+                shader = unitarray[0].shader;
+            }
         }
         ambientocclusion = GetShaderLocation(shader,"ambientocclusion");
         shadertex0 = GetShaderLocation(shader,"texture0");
@@ -961,7 +965,7 @@ class Scoring
     }
     public static string displayscore()
     {
-        return (score/1000).ToString()+" / MAXIMUM: "+maxscore;
+        return (score/1000).ToString()+" / MAXIMUM: "+(maxscore/1000);
     }
     public static string displayhighscore()
     {

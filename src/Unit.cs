@@ -2769,6 +2769,7 @@ namespace game3d
 
                                                             unitarray[i].ordertox += 50;
                                                         }
+                                                        break;
                                                     }
 
                                                 }
@@ -2778,7 +2779,7 @@ namespace game3d
                                     }
                                     if (Obstacle.obstaclearray[f1].hp <= 0)
                                     {
-                                        if (Obstacle.obstaclearray[f1].tanktrap == 1) break;
+                                        if (Obstacle.obstaclearray[f1].tanktrap == 1) continue;
                                     }
                                 }
                             }
@@ -2873,8 +2874,8 @@ namespace game3d
                                                                 unitarray[i].hp -= 0.05f;
                                                             }
                                                         }
+                                                        break;
                                                     }
-                                                    break;
                                                 }
                                             }
 
@@ -2883,7 +2884,7 @@ namespace game3d
                                         {
                                             if (Obstacle.obstaclearray[ce1].razorwire == 1)
                                             {
-                                                break;
+                                                continue;
                                             }
                                         }
 
@@ -2905,8 +2906,8 @@ namespace game3d
                                                     {
                                                         f2 *= 0.2f;
                                                         unitarray[i].clearingobstacles = 1;
+                                                        break;
                                                     }
-                                                    break;
                                                 }
                                             }
 
@@ -2915,7 +2916,7 @@ namespace game3d
                                         {
                                             if (Obstacle.obstaclearray[ce1].tanktrap == 1)
                                             {
-                                                break;
+                                                continue;
                                             }
                                         }
 

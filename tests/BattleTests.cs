@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 using Raylib_cs;
 using Xunit;
 
@@ -111,6 +112,63 @@ namespace game3d.Tests
             alientree.ReInit();
             alientree[] astray = Array.FindAll(alientree.alientrees, t => !Array.Exists(Grass.grassarray, g => (g.gtype == 3 || g.gtype == 6) && Math.Abs(g.x - t.x) <= 15 && Math.Abs(g.z - t.z) <= 15));
             Assert.Empty(astray);
+        }
+
+        [Fact]
+        public void The_fleet_achievement_waits_until_the_enemy_cruiser_is_lost()
+        {
+            InputTests.newbattle();
+            string kept = LocalStorage.getitem("achievement_6");
+            int achieved = GameUI.achieved[6];
+            GameUI.achieved[6] = 0;
+            ship[] cruisers = Array.FindAll(ship.shiparray, s => s.race == 2 && s.shiptype == 1);
+            Array.ForEach(cruisers, s => s.hp = s.basehp);
+            Program.frame();
+            Assert.Equal(0, GameUI.achieved[6]);
+            Array.ForEach(cruisers, s => s.hp = 0);
+            Program.frame();
+            Assert.Equal(1, GameUI.achieved[6]);
+            GameUI.achieved[6] = achieved;
+            LocalStorage.setitem("achievement_6", kept);
+            Program.gamestate = Program.MENU;
+        }
+
+        // an enemy walking east from x,z with nothing to stop it
+        static Unit walker(int shiptype, float x, float z)
+        {
+            Unit u = Array.Find(Unit.unitarray, v => v.race == 2 && v.shiptype == shiptype);
+            u.hp = u.basehp;
+            u.amode = 0;
+            u.x = x;
+            u.z = z;
+            u.pos = new Vector3(x, 0, z);
+            u.ordertox = x + 100;
+            u.ordertoz = z;
+            u.ordertoy = -90;
+            u.orderframe = 300;
+            u.commanddelay = 0;
+            return u;
+        }
+
+        [Fact]
+        public void Razorwire_and_tank_traps_hold_up_enemies_at_any_of_those_laid_not_only_the_first()
+        {
+            InputTests.newbattle();
+            // the first razorwire and tank trap laid stand far away; the enemies cross later ones
+            Obstacle.createobstacle(-400, 0, -400, 1);
+            Obstacle.createobstacle(-400, 0, -300, 0);
+            Obstacle.createobstacle(400, 0, -400, 1);
+            Obstacle.createobstacle(400, 0, -300, 0);
+            Unit soldier = walker(1, 400, -400);
+            Unit tank = walker(4, 400, -300);
+            Program.frame();
+            Assert.Equal(1, soldier.clearingobstacles);
+            Assert.Equal(1, tank.clearingobstacles);
+            foreach (Obstacle o in Obstacle.obstaclearray)
+            {
+                o.hp = 0;
+            }
+            Program.gamestate = Program.MENU;
         }
     }
 }

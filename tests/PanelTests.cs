@@ -190,6 +190,18 @@ namespace game3d.Tests
             Assert.Equal("Sgt.", Unit.unitarray[k].rank);
             Assert.Equal(k, Unit.unitarray[j].leader);
 
+            // with only the soldier beside him left in his squad, the rest of your soldiers gather round him: he takes in no more than a squad's size
+            foreach (Unit u in Unit.unitarray)
+            {
+                if (u.race == 1 && u.hp > 0 && u.soldiertype >= 0 && (u.leader == -1 || u.leader == k) && u != Unit.unitarray[k] && u != Unit.unitarray[j])
+                {
+                    u.leader = -1;
+                    u.pos = Unit.unitarray[k].pos;
+                }
+            }
+            Unit.updatesquad(k);
+            Assert.InRange(Array.FindAll(Unit.unitarray, u => u.race == 1 && u.hp > 0 && u.leader == k && u.soldiertype >= 0).Length, 2, 5 + Unit.unitarray[k].level);
+
             // no medic before the Medical research is released (the first battle's start alone can take a minute under qemu)
             Program.gametimer.Restart();
             Assert.Equal(0, Program.IsReleased(1, 5, Program.gametimer.ElapsedMilliseconds));

@@ -673,7 +673,6 @@ partial class Unit
 		}
 
 		// count should be < 5 by now, with just 1 marine, otherwise abort
-		count=0;
 		for ( int w=0; w<maxunits; w++ )
 		{
 			if ( unitarray[w].race == 1 )

@@ -12,7 +12,7 @@ namespace game3d
         public int race;
         public UnitVertices(string file, int s, int r) {
             Vertices = null;
-            NumberStyles styles = NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint;
+            NumberStyles styles = NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent;
             CultureInfo provider = CultureInfo.CreateSpecificCulture("en-US");
             int vcount = 0;
             shiptype = s;

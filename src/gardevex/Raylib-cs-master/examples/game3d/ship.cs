@@ -128,7 +128,7 @@ namespace game3d {
             }
             for (int i = 0; i < maxships; ++i) {
                 int friendes = 0;
-                if (shiparray[i].shiptype == 1 && shiparray[i].race == 2 && shiparray[i].hp > 0f) {
+                if (Array.Exists(shiparray, s => s.shiptype == 1 && s.race == 2 && s.hp > 0f)) {
                     friendes = 1;
                 }
                 if (Program.intromode == 0 && friendes == 0 && Program.gamestate == Program.GROUNDBATTLE && Scenario.ms.fleets_active == 1) {
