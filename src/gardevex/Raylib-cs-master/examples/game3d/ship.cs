@@ -126,11 +126,11 @@ namespace game3d {
                     continue;
                 }
             }
+            int friendes = 0;
+            if (Array.Exists(shiparray, s => s.shiptype == 1 && s.race == 2 && s.hp > 0f)) {
+                friendes = 1;
+            }
             for (int i = 0; i < maxships; ++i) {
-                int friendes = 0;
-                if (Array.Exists(shiparray, s => s.shiptype == 1 && s.race == 2 && s.hp > 0f)) {
-                    friendes = 1;
-                }
                 if (Program.intromode == 0 && friendes == 0 && Program.gamestate == Program.GROUNDBATTLE && Scenario.ms.fleets_active == 1) {
                     Achieve(6);
                 }
