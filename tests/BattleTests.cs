@@ -110,7 +110,7 @@ namespace game3d.Tests
                 t.z = 5000;
             }
             alientree.ReInit();
-            alientree[] astray = Array.FindAll(alientree.alientrees, t => !Array.Exists(Grass.grassarray, g => (g.gtype == 3 || g.gtype == 6) && Math.Abs(g.x - t.x) <= 15 && Math.Abs(g.z - t.z) <= 15));
+            alientree[] astray = Array.FindAll(alientree.alientrees, t => !Array.Exists(Grass.grassarray, g => (g.gtype == 3 || g.gtype == 6) && Math.Abs(g.x - t.x) < 16 && Math.Abs(g.z - t.z) < 16));
             Assert.Empty(astray);
         }
 
