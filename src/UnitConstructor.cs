@@ -984,13 +984,13 @@ class Scoring
         }
         switch(c)
         {
-            case 1:
+            case BUILD:
                 score+=pointsperbuild*multiplier;
                 break;
-            case 2:
+            case DEATH:
                 score+=pointsperdeath*multiplier;
                 break;
-            case 3:
+            case BUILDINGDIE:
                 score+=pointsperbuilding*multiplier;
                 break;
             default:

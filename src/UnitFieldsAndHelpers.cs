@@ -536,7 +536,7 @@ partial class Unit
 		Audio.Battle();
 		if ( unitarray[i].race == 1 )
 		{
-			Scoring.addtoscore(2);
+			Scoring.addtoscore(Scoring.DEATH);
 			if ( ship.random.NextDouble() < 0.03 )
 			{
 				Audio.CalculateDistanceMultiplier(Program.demomode,unitarray[i].x,unitarray[i].y,unitarray[i].z);
