@@ -429,9 +429,9 @@ partial class Unit
 	{
 		float sca=7.5f;
 		int st=unitarray[i].soldiertype;
-		// main tau battle tank
+		// sentry
 		if ( unitarray[i].shiptype == Unit.MAXSELECT ) { sca*=0.35f; }
-		if ( unitarray[i].shiptype == 6 ) { sca*=0.44f; } // hypnodrone
+		if ( unitarray[i].shiptype == 6 ) { sca*=0.44f; } // boss
 		if ( unitarray[i].shiptype == 1 )
 		{
 			sca+=unitarray[i].level*0.25f;
@@ -507,11 +507,11 @@ partial class Unit
 		level=0;
 		cargo=0;
 		ammo=maxammo;
-		if ( shiptype == 2 || // champ
-			shiptype == 4 || // ork
-			shiptype == 5 || // guard
-			shiptype == 12 || // bug
-			shiptype == 6 ) // drone
+		if ( shiptype == 2 || // tank
+			shiptype == 4 || // enemy tank
+			shiptype == 5 || // walker
+			shiptype == 12 || // sentry
+			shiptype == 6 ) // boss
 		{
 			soldiertype=-1;
 			ammo=maxammo/2;
@@ -521,10 +521,10 @@ partial class Unit
 			numgrenades=ship.random.Next(2,7);
 			if (race==2) { numgrenades/=2; } // chaos, have less
 		}
-		if ( shiptype == 2 || // champ
-			shiptype == 5 || // guard
-			shiptype == 6 || // tau drone
-			shiptype == 4 ) // ork boy
+		if ( shiptype == 2 || // tank
+			shiptype == 5 || // walker
+			shiptype == 6 || // boss
+			shiptype == 4 ) // enemy tank
 		{
 			smokecanisters=5;
 		}
@@ -567,10 +567,10 @@ partial class Unit
 			Audio.distance_multiplier=1;
 		}
 
-		if ( unitarray[i].shiptype == 2 || // champ
-			unitarray[i].shiptype == 4 || // ork
-			unitarray[i].shiptype == 12 || // bug
-			unitarray[i].shiptype == 6 ) // drone
+		if ( unitarray[i].shiptype == 2 || // tank
+			unitarray[i].shiptype == 4 || // enemy tank
+			unitarray[i].shiptype == 12 || // sentry
+			unitarray[i].shiptype == 6 ) // boss
 		{
 			debris.DebrisExplosion(i,-1);
 			debris.DebrisExplosion(i,-1);

@@ -394,7 +394,7 @@ namespace game3d
 
                 if (h == 12)
                 {
-                   unitarray[i].amode = 0; //stm forward observer
+                   unitarray[i].amode = 0; //sentry
                   
                     unitarray[i].damage = 1;
                     unitarray[i].armour = 5;
