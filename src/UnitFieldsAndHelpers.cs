@@ -469,9 +469,9 @@ partial class Unit
 		// because helps make the game look more strategic
 		if ( unitarray[i].shiptype == 5 ) { sca*=0.056f; }
 		if ( unitarray[i].shiptype == 2 ) { sca*=(float)(18/720.0f); }
-		if ( unitarray[i].shiptype == 3 ) { sca*=1f; } // new
-		if ( unitarray[i].shiptype == 4 ) { sca*=0.41f; } // new
-		if ( unitarray[i].shiptype == 21 ) { sca*=0.1f; } // new
+		if ( unitarray[i].shiptype == 3 ) { sca*=1f; }
+		if ( unitarray[i].shiptype == 4 ) { sca*=0.41f; }
+		if ( unitarray[i].shiptype == 21 ) { sca*=0.1f; }
 		return sca;
 	}
 
