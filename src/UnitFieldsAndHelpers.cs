@@ -468,7 +468,7 @@ partial class Unit
 		// scales for old models, temporary
 		// because helps make the game look more strategic
 		if ( unitarray[i].shiptype == 5 ) { sca*=0.056f; }
-		if ( unitarray[i].shiptype == 2 ) { sca*=(float)(18/720.0f); }
+		if ( unitarray[i].shiptype == 2 ) { sca*=18/720.0f; }
 		if ( unitarray[i].shiptype == 3 ) { sca*=1f; }
 		if ( unitarray[i].shiptype == 4 ) { sca*=0.41f; }
 		if ( unitarray[i].shiptype == 21 ) { sca*=0.1f; }
@@ -784,7 +784,7 @@ partial class Unit
 				animals[i].vx = vc.X * smf;
 				animals[i].vz = vc.Z * smf;
 				animals[i].amode=1;
-				if ( animals[i].aframe > (int)ship.Aframecmd.animalmidpoint0+(float)30.0 )
+				if ( animals[i].aframe > (int)ship.Aframecmd.animalmidpoint0+30.0f )
 				{
 					animals[i].aframe=(int)ship.Aframecmd.animalmidpoint0;
 				}
@@ -806,7 +806,7 @@ partial class Unit
 			// Walk anim
 			int cc;
 			cc=0;
-			if ( animals[i].aframe >= (int)ship.Aframecmd.animalmidpoint0 && animals[i].aframe <= (int)ship.Aframecmd.animalmidpoint0+(float)30.0 ) { cc=1; }
+			if ( animals[i].aframe >= (int)ship.Aframecmd.animalmidpoint0 && animals[i].aframe <= (int)ship.Aframecmd.animalmidpoint0+30.0f ) { cc=1; }
 			if ( cc == 0 )
 			{
 				animals[i].aframe=(int)ship.Aframecmd.animalmidpoint0;

@@ -888,10 +888,10 @@ namespace game3d {
             }
             for (int i = 0; i < maxships; ++i) {
                 if (shiparray[i].race == 1) {
-                    shiparray[i].z = (float)(-3000 + shiparray[i].shiptype * 300);
+                    shiparray[i].z = -3000 + shiparray[i].shiptype * 300;
                 }
                 else {
-                    shiparray[i].z = (float)(3000 - shiparray[i].shiptype * 300);
+                    shiparray[i].z = 3000 - shiparray[i].shiptype * 300;
                 }
                 if (shiparray[i].shiptype > 1) {
                     shiparray[i].firetime *= 2.5f;
@@ -1007,9 +1007,9 @@ namespace game3d {
             night = GetShaderLocation(shader, "night");
             SetShaderValueTexture(shader, shadertex0, diffuse);
             (*model.Materials).Shader = shader;
-            SetMaterialTexture((Material*)model.Materials, MaterialMapIndex.Albedo, diffuse);
+            SetMaterialTexture(model.Materials, MaterialMapIndex.Albedo, diffuse);
             (*lod.Materials).Shader = shader;
-            SetMaterialTexture((Material*)lod.Materials, MaterialMapIndex.Albedo, diffuse);
+            SetMaterialTexture(lod.Materials, MaterialMapIndex.Albedo, diffuse);
             scale = 0.1f;
         }
     }
