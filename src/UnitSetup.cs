@@ -130,8 +130,8 @@ namespace game3d
             prioritytarget = -1;
 
             int race = 0;
-            int nhacsquads = 0;
-            int nstmsquads = 0;
+            int ngunships = 0;
+            int nbosses = 0;
             int h = 1;
             for (int i = 0; i < maxunits; i++)
             {
@@ -166,10 +166,10 @@ namespace game3d
                         h = 1 + (10 * (i % 3));
                     }
 
-                    if (nstmsquads == 0 && race == 2)
+                    if (nbosses == 0 && race == 2)
                     {
                         h = 6;
-                        nstmsquads = 1;
+                        nbosses = 1;
                     }
                     
 
@@ -205,9 +205,9 @@ namespace game3d
 
                 if (race == 1)
                 {
-                    if (nhacsquads == 0)
+                    if (ngunships == 0)
                     {
-                        nhacsquads = 1;
+                        ngunships = 1;
                         h = 3;
                     }
                 }
@@ -434,9 +434,9 @@ namespace game3d
             }
 
 
-            int nhac = 0;
-            int planet = 0;
-            int apc = 0;
+            int nmedic = 0;
+            int nengineer = 0;
+            int nsergeant = 0;
 
             for (int i = 0; i < maxunits; i++)
             {
@@ -458,24 +458,24 @@ namespace game3d
 
                     if (unitarray[i].shiptype == 1 && unitarray[i].hp > 0)
                     {
-                        if (nhac == 0)
+                        if (nmedic == 0)
                         {
                             unitarray[i].soldiertype = 1;
-                            nhac = 1;
+                            nmedic = 1;
                             unitarray[i].rank = "Mdc.";
                         }
                         else
-                        if (planet == 0)
+                        if (nengineer == 0)
                         {
                             unitarray[i].soldiertype = 2;
-                            planet = 1;
+                            nengineer = 1;
                             unitarray[i].rank = "Eng.";
                         }
                         else
-                        if (apc == 0)
+                        if (nsergeant == 0)
                         {
                             unitarray[i].soldiertype = 3;
-                            apc = 1;
+                            nsergeant = 1;
                             unitarray[i].rank = "Sgt.";
                         }
                     }
@@ -633,8 +633,8 @@ namespace game3d
             PrepareCircle();
 
 			int race = 0;
-            int nhacsquads = 0;
-            int nstmsquads = 0;
+            int ngunships = 0;
+            int nbosses = 0;
             int h = 1;
             for (int i = 0; i < maxunits; i++)
             {
@@ -673,10 +673,10 @@ namespace game3d
                     {
                         h = 1 + (10 * (i % 3));
                     }
-                    if (nstmsquads == 0 && race == 2)
+                    if (nbosses == 0 && race == 2)
                     {
                         h = 6;
-                        nstmsquads = 1;
+                        nbosses = 1;
                     }
                 }
                 if (i >= 360 && i < 390 && race == 1)
@@ -710,9 +710,9 @@ namespace game3d
 
                 if (race == 1)
                 {
-                    if (nhacsquads == 0)
+                    if (ngunships == 0)
                     {
-                        nhacsquads = 1;
+                        ngunships = 1;
                         h = 3;
                     }
                 }
