@@ -620,14 +620,14 @@ partial class Unit
 			{
 				if ( unitarray[w].leader == unitarray[i].leader )
 				{
-					if ( unitarray[w].soldiertype == 1 ) // medic
+					if ( unitarray[w].soldiertype == medic )
 					{
 						if ( unitarray[w].hp > 0 )
 						{
 							if ( i != w ) // not himself
 							{
 								int rando=random.Next(1,7);
-								if ( rando== 1 || rando <= 2 && unitarray[i].soldiertype == 3 )
+								if ( rando== 1 || rando <= 2 && unitarray[i].soldiertype == sergeant )
 								{
 									// resurrected after being hit by medic
 									unitarray[i].levelmsgtime=300;

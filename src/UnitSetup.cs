@@ -460,21 +460,21 @@ namespace game3d
                     {
                         if (nmedic == 0)
                         {
-                            unitarray[i].soldiertype = 1;
+                            unitarray[i].soldiertype = medic;
                             nmedic = 1;
                             unitarray[i].rank = "Mdc.";
                         }
                         else
                         if (nengineer == 0)
                         {
-                            unitarray[i].soldiertype = 2;
+                            unitarray[i].soldiertype = engineer;
                             nengineer = 1;
                             unitarray[i].rank = "Eng.";
                         }
                         else
                         if (nsergeant == 0)
                         {
-                            unitarray[i].soldiertype = 3;
+                            unitarray[i].soldiertype = sergeant;
                             nsergeant = 1;
                             unitarray[i].rank = "Sgt.";
                         }
