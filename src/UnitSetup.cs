@@ -561,9 +561,9 @@ namespace game3d
             cmodel = Raylib.LoadModel("media/humaninfantry/_circle.obj");
             UnloadHelper.AddModel(cmodel);
             cshader = Raylib.LoadShader("media/shaders/basicvertexshaderflag.vs", "media/shaders/basicpixelshadervariant.fs");
-            var location11 = Raylib.GetShaderLocation(cshader, "debuglighting");
-            var number11 = Program.debuglighting;
-            Raylib.SetShaderValueV(cshader, location11, &number11, ShaderUniformDataType.Int, 1);
+            var clocation = Raylib.GetShaderLocation(cshader, "debuglighting");
+            var cnumber = Program.debuglighting;
+            Raylib.SetShaderValueV(cshader, clocation, &cnumber, ShaderUniformDataType.Int, 1);
             UnloadHelper.AddShader(cshader);
             cshadertex0 = Raylib.GetShaderLocation(cshader, "texture0");
             cmodelMatrix = Raylib.GetShaderLocation(cshader, "modelMatrix");
@@ -583,9 +583,9 @@ namespace game3d
             smodel = Raylib.LoadModel("media/fx/shield2.obj");
             UnloadHelper.AddModel(smodel);
             sshader = Raylib.LoadShader("media/shaders/basicvertexshader.vs", "media/shaders/basicpixelshader.fs");
-            var location33 = Raylib.GetShaderLocation(sshader, "debuglighting");
-            var number33 = Program.debuglighting;
-            Raylib.SetShaderValueV(sshader, location33, &number33, ShaderUniformDataType.Int, 1);
+            var slocation = Raylib.GetShaderLocation(sshader, "debuglighting");
+            var snumber = Program.debuglighting;
+            Raylib.SetShaderValueV(sshader, slocation, &snumber, ShaderUniformDataType.Int, 1);
             UnloadHelper.AddShader(sshader);
             sshadertex0 = Raylib.GetShaderLocation(sshader, "texture0");
             smodelMatrix = Raylib.GetShaderLocation(sshader, "modelMatrix");
@@ -606,9 +606,9 @@ namespace game3d
             csmodel = Raylib.LoadModel("media/humaninfantry/circle.obj"); 
             UnloadHelper.AddModel(csmodel);
             csshader = Raylib.LoadShader("media/shaders/basicvertexshader.vs", "media/shaders/basicpixelshader.fs");
-            var location10 = Raylib.GetShaderLocation(csshader, "debuglighting");
-            var number10 = Program.debuglighting;
-            Raylib.SetShaderValueV(csshader, location10, &number10, ShaderUniformDataType.Int, 1);
+            var cslocation = Raylib.GetShaderLocation(csshader, "debuglighting");
+            var csnumber = Program.debuglighting;
+            Raylib.SetShaderValueV(csshader, cslocation, &csnumber, ShaderUniformDataType.Int, 1);
             UnloadHelper.AddShader(csshader);
             csshadertex0 = Raylib.GetShaderLocation(csshader, "texture0");
             csmodelMatrix = Raylib.GetShaderLocation(csshader, "modelMatrix");
@@ -864,9 +864,9 @@ namespace game3d
 				texfile = "media/animal/diffuse.png";
 				specfile = "media/animals/specular.png";
                 shader = Raylib.LoadShader("media/shaders/basicvertexshaderwithextras.vs", "media/shaders/diffusespecularpixelshader_withambientoption_a.fs");
-				var location3 = Raylib.GetShaderLocation(shader, "debuglighting");
-				var number3 = Program.debuglighting;
-				Raylib.SetShaderValueV(shader, location3, &number3, ShaderUniformDataType.Int, 1);
+				var location = Raylib.GetShaderLocation(shader, "debuglighting");
+				var number = Program.debuglighting;
+				Raylib.SetShaderValueV(shader, location, &number, ShaderUniformDataType.Int, 1);
                 UnloadHelper.AddShader(shader);
 			}
 
