@@ -789,7 +789,7 @@ namespace game3d
                 animals[i].basehp = 20;
                 animals[i].maxvel = 1;
 
-                animals[i].aframe = 598 +ship.random.Next(0,20);
+                animals[i].aframe = (int)ship.Aframecmd.animalmidpoint0 +ship.random.Next(0,20);
                 animals[i].amode = 1;
 
             }
