@@ -195,66 +195,66 @@ namespace game3d {
                                     ++numOfEnemySquads;
                                 }
                             }
-                            int testvar = 4 + numOfOurUnits / 6;
-                            int hpvalueofours = 0;
-                            int hpvalueoftheirs = 0;
+                            int wavesize = 4 + numOfOurUnits / 6;
+                            int shipsofours = 0;
+                            int shipsoftheirs = 0;
                             for (int j = 0; j < maxships; ++j) {
                                 if (shiparray[j].hp > 0f && shiparray[j].race == 1) {
-                                    hpvalueofours++;
+                                    shipsofours++;
                                 }
                                 if (shiparray[j].hp > 0f && shiparray[j].race == 2) {
-                                    hpvalueoftheirs++;
+                                    shipsoftheirs++;
                                 }
                             }
-                            if (hpvalueoftheirs > hpvalueofours) {
-                                ++testvar;
+                            if (shipsoftheirs > shipsofours) {
+                                ++wavesize;
                             }
-                            if (hpvalueoftheirs > hpvalueofours + 3) {
-                                ++testvar;
+                            if (shipsoftheirs > shipsofours + 3) {
+                                ++wavesize;
                             }
-                            if (hpvalueoftheirs > hpvalueofours + 5) {
-                                ++testvar;
+                            if (shipsoftheirs > shipsofours + 5) {
+                                ++wavesize;
                             }
-                            if (hpvalueoftheirs > hpvalueofours + 7) {
-                                ++testvar;
+                            if (shipsoftheirs > shipsofours + 7) {
+                                ++wavesize;
                             }
                             if (Program.gamelength > 300L) {
-                                testvar += 12;
+                                wavesize += 12;
                             }
                             if (Program.gamelength > 900L) {
-                                testvar += 25;
+                                wavesize += 25;
                             }
                             if (Program.gamelength > 1200L) {
-                                testvar += 37;
+                                wavesize += 37;
                             }
                             if (Profile.stresstest != 0 && Program.gamelength > 60L) {
-                                testvar += 40;
+                                wavesize += 40;
                             }
-                            testvar /= Program.difficulty;
+                            wavesize /= Program.difficulty;
                             if (Program.gamelength > 360L) {
-                                testvar += 20;
+                                wavesize += 20;
                             }
                             if (Program.gamelength > 540L) {
-                                testvar += 20;
+                                wavesize += 20;
                             }
                             if (Program.gamelength > 720L) {
-                                testvar += 20;
+                                wavesize += 20;
                             }
-                            if (testvar < 4) {
-                                testvar = 4;
+                            if (wavesize < 4) {
+                                wavesize = 4;
                             }
                             if (Program.IsReleased(2, 10, Program.gametimer.ElapsedMilliseconds) != 0) {
-                                testvar *= 2;
+                                wavesize *= 2;
                             }
                             if (Program.IsReleased(2, 11, Program.gametimer.ElapsedMilliseconds) != 0) {
-                                testvar *= 2;
+                                wavesize *= 2;
                             }
                             if (Program.IsReleased(2, 12, Program.gametimer.ElapsedMilliseconds) != 0) {
-                                testvar *= 2;
+                                wavesize *= 2;
                             }
-                            int testvarconst = testvar;
+                            int startwavesize = wavesize;
                             Audio.Notification();
-                            if (testvar > 10) {
+                            if (wavesize > 10) {
                                 if (portraitmsg == "") {
                                     portraittime = 360f;
                                     portraitmsg = "Enemy Wave Approaching";
@@ -282,7 +282,7 @@ namespace game3d {
                                 int rnd1 = random.Next(0, 100);
                                 int rnd2 = random.Next(0, 100);
                                 int enemysquadsMax = random.Next(2, 12);
-                                if (rnd2 < 15 && testvar >= 3) {
+                                if (rnd2 < 15 && wavesize >= 3) {
                                     int numOfMissileHumveesBeamed = 0;
                                     for (int j = 0; j < Unit.maxunits; ++j) {
                                         if (Unit.unitarray[j].hp <= 0f && Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype == 4) {
@@ -299,10 +299,10 @@ namespace game3d {
                                                 Unit.unitarray[j].PrepareUnit();
                                                 Unit.unitarray[j].ping = 180f;
                                             }
-                                            testvar -= Program.difficulty;
+                                            wavesize -= Program.difficulty;
                                             ++deploycount;
                                             numOfMissileHumveesBeamed++;
-                                            if (testvar <= 0 || numOfMissileHumveesBeamed > enemysquadsMax) {
+                                            if (wavesize <= 0 || numOfMissileHumveesBeamed > enemysquadsMax) {
                                                 break;
                                             }
                                         }
@@ -310,7 +310,7 @@ namespace game3d {
                                 }
                                 int rnd3 = random.Next(0, 100);
                                 int enemysquadsmin = random.Next(3, 12);
-                                if (rnd3 < 15 && testvar >= 4) {
+                                if (rnd3 < 15 && wavesize >= 4) {
                                     randomSpawn = random.Next(0, 5);
                                     for (int k = 0; k < 2 && randomSpawn != Program.qrs_preferred && Program.qrs_preferred >= 0; ++k) {
                                         randomSpawn = random.Next(0, 5);
@@ -327,10 +327,10 @@ namespace game3d {
                                                 Unit.unitarray[j].PrepareUnit();
                                                 Unit.unitarray[j].ping = 180f;
                                             }
-                                            testvar -= Program.difficulty;
+                                            wavesize -= Program.difficulty;
                                             ++deploycount;
                                             ++numOfMarinesBeamed;
-                                            if (testvar <= 0 || numOfMarinesBeamed > enemysquadsmin) {
+                                            if (wavesize <= 0 || numOfMarinesBeamed > enemysquadsmin) {
                                                 break;
                                             }
                                         }
@@ -338,7 +338,7 @@ namespace game3d {
                                 }
                                 int rnd4 = random.Next(0, 100);
                                 int enemysquadsmax = random.Next(4, 12);
-                                if (rnd4 < 20 && testvar >= 6) {
+                                if (rnd4 < 20 && wavesize >= 6) {
                                     randomSpawn = random.Next(0, 5);
                                     for (int k = 0; k < 2 && randomSpawn != Program.qrs_preferred && Program.qrs_preferred >= 0; ++k) {
                                         randomSpawn = random.Next(0, 5);
@@ -355,10 +355,10 @@ namespace game3d {
                                                 Unit.unitarray[j].PrepareUnit();
                                                 Unit.unitarray[j].ping = 180f;
                                             }
-                                            testvar -= Program.difficulty;
+                                            wavesize -= Program.difficulty;
                                             ++deploycount;
                                             numOfVehiclesBeamed++;
-                                            if (testvar <= 0 || numOfVehiclesBeamed > enemysquadsmax) {
+                                            if (wavesize <= 0 || numOfVehiclesBeamed > enemysquadsmax) {
                                                 break;
                                             }
                                         }
@@ -375,13 +375,13 @@ namespace game3d {
                                 for (int k = 0; k < 2 && randomSpawn != Program.qrs_preferred && Program.qrs_preferred >= 0; ++k) {
                                     randomSpawn = random.Next(0, 5);
                                 }
-                                if (testvar < 4) {
-                                    testvar = 4;
+                                if (wavesize < 4) {
+                                    wavesize = 4;
                                 }
-                                if (testvar > 0) {
+                                if (wavesize > 0) {
                                     for (int j = 0; j < Unit.maxunits; ++j) {
                                         int randomnumber = random.Next(0, 1000);
-                                        if (((rnd1 < 10 && testvar <= 3 && testvarconst > 5) || randomnumber < 25) && Program.IsReleased(2, 1, Program.gametimer.ElapsedMilliseconds) != 0) {
+                                        if (((rnd1 < 10 && wavesize <= 3 && startwavesize > 5) || randomnumber < 25) && Program.IsReleased(2, 1, Program.gametimer.ElapsedMilliseconds) != 0) {
                                             if ((Unit.unitarray[j].hp <= 0f || Unit.unitarray[j].amode == 100) && Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype == 2) {
                                                 if (!((Program.difficulty > 2) && Program.gamelength < 150L) || ((Program.difficulty >= 3) && Program.gamelength < 150L && random.Next(0, 100) < 25)) {
                                                     Unit.unitarray[j].hp = Unit.unitarray[j].basehp;
@@ -395,9 +395,9 @@ namespace game3d {
                                                     Unit.unitarray[j].PrepareUnit();
                                                     Unit.unitarray[j].ping = 180f;
                                                 }
-                                                testvar -= Program.difficulty;
+                                                wavesize -= Program.difficulty;
                                                 ++deploycount;
-                                                if (testvar <= 0) {
+                                                if (wavesize <= 0) {
                                                     break;
                                                 }
                                             }
@@ -422,9 +422,9 @@ namespace game3d {
                                                     Unit.unitarray[j].PrepareUnit();
                                                     Unit.unitarray[j].ping = 180f;
                                                 }
-                                                testvar -= Program.difficulty;
+                                                wavesize -= Program.difficulty;
                                                 ++deploycount;
-                                                if (testvar <= 0) {
+                                                if (wavesize <= 0) {
                                                     break;
                                                 }
                                             }
