@@ -185,14 +185,14 @@ namespace game3d {
                         }
                         if (shiparray[i].deploytroopsdelay <= 0f) {
                             shiparray[i].deploytroopsdelay = shiparray[i].deploytroopstime;
-                            int numOfEnemySquads = 0;
+                            int numOfEnemyUnits = 0;
                             int numOfOurUnits = 0;
                             for (int j = 0; j < Unit.maxunits; ++j) {
                                 if (Unit.unitarray[j].race == 1 && Unit.unitarray[j].hp > 0f) {
                                     numOfOurUnits += 3;
                                 }
                                 if (Unit.unitarray[j].race == 2 && Unit.unitarray[j].hp > 0f) {
-                                    ++numOfEnemySquads;
+                                    ++numOfEnemyUnits;
                                 }
                             }
                             int wavesize = 4 + numOfOurUnits / 6;
@@ -266,24 +266,24 @@ namespace game3d {
                                 portraitmsg = "Large Enemy Wave Approaching";
                                 portraiton = waveportraitid;
                             }
-                            int enemysquadsdif = numOfEnemySquads - numOfOurUnits;
-                            int numOfTroopersOurs = 0;
-                            int numOfVehiclesOurs = 0;
+                            int enemyunitsdif = numOfEnemyUnits - numOfOurUnits;
+                            int numOfEnemyVehicles = 0;
+                            int numOfEnemyInfantry = 0;
                             for (int j = 0; j < Unit.maxunits; ++j) {
                                 if (Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype % 10 > 1 && Unit.unitarray[j].hp > 0f && Unit.unitarray[j].immobilised == 0) {
-                                    numOfTroopersOurs++;
+                                    numOfEnemyVehicles++;
                                 }
                                 if (Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype % 10 == 1 && Unit.unitarray[j].hp > 0f) {
-                                    numOfVehiclesOurs++;
+                                    numOfEnemyInfantry++;
                                 }
                             }
-                            if (enemysquadsdif <= 0 && numOfTroopersOurs <= Unit.enemyvehiclecap && numOfVehiclesOurs <= Unit.enemyinfantrycap) {
+                            if (enemyunitsdif <= 0 && numOfEnemyVehicles <= Unit.enemyvehiclecap && numOfEnemyInfantry <= Unit.enemyinfantrycap) {
                                 int randomSpawn = 0;
                                 int rnd1 = random.Next(0, 100);
                                 int rnd2 = random.Next(0, 100);
-                                int enemysquadsMax = random.Next(2, 12);
+                                int maxTanksBeamed = random.Next(2, 12);
                                 if (rnd2 < 15 && wavesize >= 3) {
-                                    int numOfMissileHumveesBeamed = 0;
+                                    int numOfTanksBeamed = 0;
                                     for (int j = 0; j < Unit.maxunits; ++j) {
                                         if (Unit.unitarray[j].hp <= 0f && Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype == 4) {
                                             randomSpawn = random.Next(0, 5);
@@ -301,21 +301,21 @@ namespace game3d {
                                             }
                                             wavesize -= Program.difficulty;
                                             ++deploycount;
-                                            numOfMissileHumveesBeamed++;
-                                            if (wavesize <= 0 || numOfMissileHumveesBeamed > enemysquadsMax) {
+                                            numOfTanksBeamed++;
+                                            if (wavesize <= 0 || numOfTanksBeamed > maxTanksBeamed) {
                                                 break;
                                             }
                                         }
                                     }
                                 }
                                 int rnd3 = random.Next(0, 100);
-                                int enemysquadsmin = random.Next(3, 12);
+                                int maxDefendersBeamed = random.Next(3, 12);
                                 if (rnd3 < 15 && wavesize >= 4) {
                                     randomSpawn = random.Next(0, 5);
                                     for (int k = 0; k < 2 && randomSpawn != Program.qrs_preferred && Program.qrs_preferred >= 0; ++k) {
                                         randomSpawn = random.Next(0, 5);
                                     }
-                                    int numOfMarinesBeamed = 0;
+                                    int numOfDefendersBeamed = 0;
                                     for (int j = 0; j < Unit.maxunits; ++j) {
                                         if (Unit.unitarray[j].hp <= 0f && Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype == 21) {
                                             if (!(Program.difficulty > 2 && Program.gamelength < 150L) || (Program.difficulty >= 3 && Program.gamelength < 150L && random.Next(0, 100) < 25)) {
@@ -329,21 +329,21 @@ namespace game3d {
                                             }
                                             wavesize -= Program.difficulty;
                                             ++deploycount;
-                                            ++numOfMarinesBeamed;
-                                            if (wavesize <= 0 || numOfMarinesBeamed > enemysquadsmin) {
+                                            ++numOfDefendersBeamed;
+                                            if (wavesize <= 0 || numOfDefendersBeamed > maxDefendersBeamed) {
                                                 break;
                                             }
                                         }
                                     }
                                 }
                                 int rnd4 = random.Next(0, 100);
-                                int enemysquadsmax = random.Next(4, 12);
+                                int maxAssaultsBeamed = random.Next(4, 12);
                                 if (rnd4 < 20 && wavesize >= 6) {
                                     randomSpawn = random.Next(0, 5);
                                     for (int k = 0; k < 2 && randomSpawn != Program.qrs_preferred && Program.qrs_preferred >= 0; ++k) {
                                         randomSpawn = random.Next(0, 5);
                                     }
-                                    int numOfVehiclesBeamed = 0;
+                                    int numOfAssaultsBeamed = 0;
                                     for (int j = 0; j < Unit.maxunits; ++j) {
                                         if (Unit.unitarray[j].hp <= 0f && Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype == 11) {
                                             if (!(Program.difficulty > 2 && Program.gamelength < 150L) || (Program.difficulty >= 3 && Program.gamelength < 150L && random.Next(0, 100) < 25)) {
@@ -357,8 +357,8 @@ namespace game3d {
                                             }
                                             wavesize -= Program.difficulty;
                                             ++deploycount;
-                                            numOfVehiclesBeamed++;
-                                            if (wavesize <= 0 || numOfVehiclesBeamed > enemysquadsmax) {
+                                            numOfAssaultsBeamed++;
+                                            if (wavesize <= 0 || numOfAssaultsBeamed > maxAssaultsBeamed) {
                                                 break;
                                             }
                                         }
