@@ -126,12 +126,12 @@ namespace game3d {
                     continue;
                 }
             }
-            int friendes = 0;
+            int enemycruiseralive = 0;
             if (Array.Exists(shiparray, s => s.shiptype == 1 && s.race == 2 && s.hp > 0f)) {
-                friendes = 1;
+                enemycruiseralive = 1;
             }
             for (int i = 0; i < maxships; ++i) {
-                if (Program.intromode == 0 && friendes == 0 && Program.gamestate == Program.GROUNDBATTLE && Scenario.ms.fleets_active == 1) {
+                if (Program.intromode == 0 && enemycruiseralive == 0 && Program.gamestate == Program.GROUNDBATTLE && Scenario.ms.fleets_active == 1) {
                     Achieve(6);
                 }
                 if (shiparray[i].hp <= 0f) {
@@ -364,12 +364,12 @@ namespace game3d {
                                         }
                                     }
                                 }
-                                int alienspotheight = random.Next(0, 100);
-                                if (alienspotheight > 80) {
-                                    alienspotheight = 1;
+                                int samespawn = random.Next(0, 100);
+                                if (samespawn > 80) {
+                                    samespawn = 1;
                                 }
                                 else {
-                                    alienspotheight = 0;
+                                    samespawn = 0;
                                 }
                                 randomSpawn = random.Next(0, 5);
                                 for (int k = 0; k < 2 && randomSpawn != Program.qrs_preferred && Program.qrs_preferred >= 0; ++k) {
@@ -385,7 +385,7 @@ namespace game3d {
                                             if ((Unit.unitarray[j].hp <= 0f || Unit.unitarray[j].amode == 100) && Unit.unitarray[j].race == 2 && Unit.unitarray[j].shiptype == 2) {
                                                 if (!((Program.difficulty > 2) && Program.gamelength < 150L) || ((Program.difficulty >= 3) && Program.gamelength < 150L && random.Next(0, 100) < 25)) {
                                                     Unit.unitarray[j].hp = Unit.unitarray[j].basehp;
-                                                    if (alienspotheight == 0) {
+                                                    if (samespawn == 0) {
                                                         randomSpawn = random.Next(0, 5);
                                                     }
                                                     Unit.unitarray[j].x = AttackFromX(randomSpawn);
@@ -412,7 +412,7 @@ namespace game3d {
                                             if (spawnunit) {
                                                 if (!((Program.difficulty > 2) && Program.gamelength < 150L) || ((Program.difficulty >= 3) && Program.gamelength < 150L && random.Next(0, 100) < 25)) {
                                                     Unit.unitarray[j].hp = Unit.unitarray[j].basehp;
-                                                    if (alienspotheight == 0) {
+                                                    if (samespawn == 0) {
                                                         randomSpawn = random.Next(0, 5);
                                                     }
                                                     Unit.unitarray[j].x = AttackFromX(randomSpawn);
@@ -658,8 +658,8 @@ namespace game3d {
                             }
                         }
                     }
-                    float hiparraylength = shiparray[i].dx * shiparray[i].dx + shiparray[i].dy * shiparray[i].dy + shiparray[i].dz * shiparray[i].dz;
-                    if (hiparraylength < 1600f) {
+                    float targetdistsq = shiparray[i].dx * shiparray[i].dx + shiparray[i].dy * shiparray[i].dy + shiparray[i].dz * shiparray[i].dz;
+                    if (targetdistsq < 1600f) {
                         if (shiparray[i].race == 1) {
                             shiparray[i].dx += shiparray[i].dx * 0.5f;
                             shiparray[i].dy += shiparray[i].dy * 0.5f;
@@ -684,8 +684,8 @@ namespace game3d {
                         float diffy = shiparray[i].y - shiparray[j].y;
                         float diffz = shiparray[i].z - shiparray[j].z;
                         Vector3 vect4 = new Vector3(diffx, diffy, diffz);
-                        float longitude = Vector3Length(vect4);
-                        if (longitude < 350f) {
+                        float dist = Vector3Length(vect4);
+                        if (dist < 350f) {
                             avoid = new Vector3(diffx, diffy, diffz);
                             avoid = Vector3Normalize(avoid);
                             if (shiparray[i].shiptype == 1) {
@@ -695,7 +695,7 @@ namespace game3d {
                             avoid = Vector3Scale(avoid, 250f);
                             break;
                         }
-                        if (longitude < 50.0 + shiparray[i].basehp * 0.125f + shiparray[j].basehp * 0.125f) {
+                        if (dist < 50.0 + shiparray[i].basehp * 0.125f + shiparray[j].basehp * 0.125f) {
                             shiparray[i].hp -= shiparray[j].basehp / 3f;
                             shiparray[j].hp -= shiparray[i].basehp / 3f;
                             ship_explosion(i, 2f);
