@@ -831,12 +831,12 @@ namespace game3d {
                 random = new Random();
             }
             int shipType = 0;
-            int shipLaserBright = 0;
+            int race = 0;
             for (int i = 0; i < maxships; ++i) {
                 Loading("Please Wait....Loading.....SPACE SHIPS", 10, Program.resy - 56, largefont, Color.LightGray, 2f);
-                ++shipLaserBright;
-                if (shipLaserBright > 2)
-                    shipLaserBright = 1;
+                ++race;
+                if (race > 2)
+                    race = 1;
 
                 ++shipType;
                 if (i < maxships / 2)
@@ -855,7 +855,7 @@ namespace game3d {
                     case 6: type = 2; break;
                     case 7: type = 2; break;
                 }
-                shiparray[i] = new ship(type, shipLaserBright, i);
+                shiparray[i] = new ship(type, race, i);
                 shiparray[i].firedelay = i * 20f;
                 shiparray[i].targetdelay = i * 20f;
                 shiparray[i].vx = 0f;
