@@ -26,10 +26,10 @@ namespace game3d
         }
         public static int GetValue(int templateindex, int category)
         {
-            float value = 0;
-            float value2 = 0;
-            float value3 = 0;
-            float value4 = 0;
+            float damage = 0;
+            float health = 0;
+            float speed = 0;
+            float movespeed = 0;
             for (int i = 0; i < UnitTemplate.maxtemplates; i++)
             {
                 if (i == templateindex)
@@ -43,16 +43,16 @@ namespace game3d
                                 switch (upgrades[j].category)
                                 {
                                     case Upgrades.DAMAGE:
-                                        value += (UnitTemplate.templates[i].attack_damage * upgrades[j].effect);
+                                        damage += (UnitTemplate.templates[i].attack_damage * upgrades[j].effect);
                                         break;
                                     case Upgrades.HEALTH:
-                                        value2 += (UnitTemplate.templates[i].basehp * upgrades[j].effect);
+                                        health += (UnitTemplate.templates[i].basehp * upgrades[j].effect);
                                         break;
                                     case Upgrades.SPEED:
-                                        value3 += (UnitTemplate.templates[i].attack_speed * upgrades[j].effect);
+                                        speed += (UnitTemplate.templates[i].attack_speed * upgrades[j].effect);
                                         break;
                                     case Upgrades.MOVESPEED:
-                                        value4 += (UnitTemplate.templates[i].move * upgrades[j].effect);
+                                        movespeed += (UnitTemplate.templates[i].move * upgrades[j].effect);
                                         break;
                                 }
                             }
@@ -65,16 +65,16 @@ namespace game3d
             switch (category)
             {
                 case Upgrades.DAMAGE:
-                    returnvalue = (int)value;
+                    returnvalue = (int)damage;
                     break;
                 case Upgrades.HEALTH:
-                    returnvalue = (int)value2;
+                    returnvalue = (int)health;
                     break;
                 case Upgrades.SPEED:
-                    returnvalue = (int)value3;
+                    returnvalue = (int)speed;
                     break;
                 case Upgrades.MOVESPEED:
-                    returnvalue = (int)value4;
+                    returnvalue = (int)movespeed;
                     break;
             }
             return returnvalue;
