@@ -39,7 +39,7 @@ partial class Unit
 			Unit.atlas=1;
 		}   	
         if((shiptype==1&&race==1)||(shiptype==3&&race==1)||(shiptype==5&&race==1)||(shiptype==4&&race==2)||(shiptype==6&&race==2)||
-        (shiptype==11)||(shiptype==21)||(shiptype==4)||(shiptype==Unit.MAXSELECT))
+        (shiptype==11)||(shiptype==21)||(shiptype==4)||(shiptype==Unit.SENTRY))
         {
     
         }
@@ -56,7 +56,7 @@ partial class Unit
         }
         if(race<1){race=1;}
         if(race>2){race=2;}
-        if(shiptype==Unit.MAXSELECT){race=1;}
+        if(shiptype==Unit.SENTRY){race=1;}
         if(shiptype==6){race=2;}
         xaxis=new Vector3(1,0,0);
         yaxis = new Vector3(0,1,0);
@@ -682,7 +682,7 @@ partial class Unit
                     }
                 }
             }
-            if(race==1&&shiptype==Unit.MAXSELECT) // sentry
+            if(race==1&&shiptype==Unit.SENTRY) // sentry
             {
 				if(Unit.atlas==0)
 				{

@@ -244,7 +244,7 @@ namespace game3d
                         {
                             // Play "we're badly hurt" sound here
                             Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                            Audio.PlayUnitSound(MAXSELECT, MAXSELECT);
+                            Audio.PlayUnitSound(Audio.CRYMEDIC, Audio.CRYMEDIC);
                             Audio.distance_multiplier = 1;
                             unitarray[i].ping = 180;
                         }
@@ -409,7 +409,7 @@ namespace game3d
                 }
 
                 // Sentry guns fire faster
-                if (unitarray[i].shiptype == MAXSELECT)
+                if (unitarray[i].shiptype == SENTRY)
                 {
                     unitarray[i].firetime = 12;
                 }
@@ -595,7 +595,7 @@ namespace game3d
                         unitarray[i].pos = new Vector3(unitarray[i].x, 0, unitarray[i].z);
 
                         // Need to check if another unit is trying to push this one away
-                        if (unitarray[i].shiptype != 3 && unitarray[i].amode != 2 && unitarray[i].shiptype != MAXSELECT)
+                        if (unitarray[i].shiptype != 3 && unitarray[i].amode != 2 && unitarray[i].shiptype != SENTRY)
                         {
                             j = 0;
 
@@ -1039,7 +1039,7 @@ namespace game3d
                                         {
                                             if (unitarray[j5].race == 1)
                                             {
-                                                if (unitarray[j5].shiptype == 2 || unitarray[j5].shiptype == 5 || unitarray[j5].shiptype == MAXSELECT)
+                                                if (unitarray[j5].shiptype == 2 || unitarray[j5].shiptype == 5 || unitarray[j5].shiptype == SENTRY)
                                                 {
                                                     if (unitarray[j5].hp > 0)
                                                     {
@@ -1540,7 +1540,7 @@ namespace game3d
                                                                                     {
                                                                                         if (unitarray[j2].shiptype != 4)
                                                                                         {
-                                                                                            if (unitarray[j2].shiptype != MAXSELECT)
+                                                                                            if (unitarray[j2].shiptype != SENTRY)
                                                                                             {
                                                                                                 if (unitarray[j2].amode != 3)
                                                                                                 {
@@ -1613,7 +1613,7 @@ namespace game3d
                                                                                 explosion.createexplosiononground(unitarray[j1].x + random.Next(-10, 10), 0.01f, unitarray[j1].z + random.Next(-10, 10), ship.random.Next(1, 3));
                                                                             }
 
-                                                                            if (unitarray[j1].shiptype == 2 || unitarray[j1].shiptype == 4 || unitarray[j1].shiptype == 5 || unitarray[j1].shiptype == MAXSELECT || unitarray[j1].shiptype == 6)
+                                                                            if (unitarray[j1].shiptype == 2 || unitarray[j1].shiptype == 4 || unitarray[j1].shiptype == 5 || unitarray[j1].shiptype == SENTRY || unitarray[j1].shiptype == 6)
                                                                             {
                                                                                 for (j2 = 0; j2 < 3; j2++)
                                                                                 {
@@ -1926,7 +1926,7 @@ namespace game3d
                                                                                 {
                                                                                     if (unitarray[j2].shiptype != 4)
                                                                                     {
-                                                                                        if (unitarray[j2].shiptype != MAXSELECT)
+                                                                                        if (unitarray[j2].shiptype != SENTRY)
                                                                                         {
                                                                                             if (unitarray[j2].amode != 3)
                                                                                             {
@@ -2093,7 +2093,7 @@ namespace game3d
                                                                         // Ammo-less soldiers are much less effective
                                                                         damage *= 0.333f;
                                                                     }
-                                                                    if (unitarray[i].ammo <= 0 && unitarray[i].shiptype == MAXSELECT)
+                                                                    if (unitarray[i].ammo <= 0 && unitarray[i].shiptype == SENTRY)
                                                                     {
                                                                         // Ammo-less sentry guns are much less effective
                                                                         damage *= 0.15f;
@@ -2321,7 +2321,7 @@ namespace game3d
                                                                     }
 
                                                                     // Reposition laser origin for left / right barrel fire.
-                                                                    if ((unitarray[i].shiptype == MAXSELECT) || unitarray[i].shiptype == 5 || (unitarray[i].shiptype == 6))
+                                                                    if ((unitarray[i].shiptype == SENTRY) || unitarray[i].shiptype == 5 || (unitarray[i].shiptype == 6))
                                                                     {
                                                                         lasers.STARTY = 9;
                                                                         float anti_tank_adj = 4;
@@ -2393,7 +2393,7 @@ namespace game3d
                                                                     }
 
                                                                     // Magazine management
-                                                                    if ((unitarray[i].shiptype == 1 || unitarray[i].shiptype == MAXSELECT) && unitarray[i].race == 1)
+                                                                    if ((unitarray[i].shiptype == 1 || unitarray[i].shiptype == SENTRY) && unitarray[i].race == 1)
                                                                     {
                                                                         lastammo = unitarray[i].ammo;
                                                                         if (Program.cheat == 0)
@@ -2424,7 +2424,7 @@ namespace game3d
                                                             }
                                                             break;
                                                         }
-                                                        if ((d < unitarray[i].firerange * 1.75 || unitarray[i].race == 2 || (unitarray[i].shiptype == 11 && d < 135)) && unitarray[i].shiptype != MAXSELECT)
+                                                        if ((d < unitarray[i].firerange * 1.75 || unitarray[i].race == 2 || (unitarray[i].shiptype == 11 && d < 135)) && unitarray[i].shiptype != SENTRY)
                                                         {
                                                             // Move towards the target
                                                             v4 = Raymath.Vector3Add(unitarray[i].pos, Raymath.Vector3Scale(Raymath.Vector3Normalize(Raymath.Vector3Subtract(unitarray[j1].pos, unitarray[i].pos)), d / 2.0f));
@@ -2606,7 +2606,7 @@ namespace game3d
                         if (notarget == 1)
                         {
                             // Position soldier in relation to squad leader
-                            if (unitarray[i].race == 1 && unitarray[i].shiptype != MAXSELECT && unitarray[i].shiptype != 3)
+                            if (unitarray[i].race == 1 && unitarray[i].shiptype != SENTRY && unitarray[i].shiptype != 3)
                             {
                                 if (unitarray[i].leader > -1)
                                 {
@@ -2786,14 +2786,14 @@ namespace game3d
                         }
 
                         // Sentry guns never move
-                        if (unitarray[i].shiptype == MAXSELECT)
+                        if (unitarray[i].shiptype == SENTRY)
                         {
                             unitarray[i].ordertoy = -200;
                             unitarray[i].orderframe = 0;
                         }
 
                         // Vectors of motion
-                        if (unitarray[i].ordertoy > -100 && unitarray[i].commanddelay <= 0 && unitarray[i].shiptype != MAXSELECT)
+                        if (unitarray[i].ordertoy > -100 && unitarray[i].commanddelay <= 0 && unitarray[i].shiptype != SENTRY)
                         {
                             // Need to go elsewhere
 
@@ -3044,7 +3044,7 @@ namespace game3d
                         else
                         {
                             // Don't slide around too much
-                            if (unitarray[i].shiptype != MAXSELECT && unitarray[i].shiptype != 3)
+                            if (unitarray[i].shiptype != SENTRY && unitarray[i].shiptype != 3)
                             {
                                 if (unitarray[i].shiptype % 10 != 1 && unitarray[i].shiptype != 5)
                                 {
@@ -3179,7 +3179,7 @@ namespace game3d
                                     unitarray[i].worktype = -1;
 
 
-                                    GameUI.BuildUnit(MAXSELECT);
+                                    GameUI.BuildUnit(SENTRY);
 
 
                                     GameUI.msgtime = 120;
@@ -3332,7 +3332,7 @@ namespace game3d
                                 }
                             }
 
-                            if (unitarray[i].amode == MAXSELECT)
+                            if (unitarray[i].amode == 12)
                             {
                                 if (unitarray[i].aframe < 2810)
                                 {
@@ -3721,7 +3721,7 @@ namespace game3d
                         }
 
                         // Units without these animations are left alone
-                        if (unitarray[i].shiptype == 2 || unitarray[i].shiptype == 3 || unitarray[i].shiptype == 4 || unitarray[i].shiptype == MAXSELECT)
+                        if (unitarray[i].shiptype == 2 || unitarray[i].shiptype == 3 || unitarray[i].shiptype == 4 || unitarray[i].shiptype == SENTRY)
                         {
                             na1 = 1;
                         }

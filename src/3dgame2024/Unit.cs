@@ -111,7 +111,7 @@ partial class Unit
 	public float orderframe;
 	public float healingbary;
 
-	public const int MAXSELECT=12;
+	public const int SENTRY=12;
 	public int cargo;
 	public int cargostate;
 	public const int CARGOFLYING=0;
@@ -430,7 +430,7 @@ partial class Unit
 		float sca=7.5f;
 		int st=unitarray[i].soldiertype;
 		// main tau battle tank
-		if ( unitarray[i].shiptype == Unit.MAXSELECT ) { sca*=0.35f; }
+		if ( unitarray[i].shiptype == Unit.SENTRY ) { sca*=0.35f; }
 		if ( unitarray[i].shiptype == 6 ) { sca*=0.44f; } // hypnodrone
 		if ( unitarray[i].shiptype == 1 )
 		{
