@@ -309,7 +309,7 @@ namespace game3d
                                                                 if (ship.random.NextDouble() < 0.02)
                                                                 {
                                                                     Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                    Audio.PlayUnitSound(11, 11);
+                                                                    Audio.PlayUnitSound(Audio.COMBAT, Audio.COMBAT);
                                                                     Audio.distance_multiplier = 1;
                                                                 }
                                                             }
@@ -1155,7 +1155,7 @@ namespace game3d
                                                     if (unitarray[i].cargo <= 0)
                                                     {
                                                         unitarray[i].cargostate = 3;
-                                                        Audio.VoiceNotify(6);
+                                                        Audio.VoiceNotify(Audio.ALERT_SUPPORTRECEIVED);
                                                     }
                                                     break;
                                                 case 3:
@@ -1227,7 +1227,7 @@ namespace game3d
                                                     if (unitarray[i].cargo <= 0)
                                                     {
                                                         unitarray[i].cargostate = 3;
-                                                        Audio.VoiceNotify(6);
+                                                        Audio.VoiceNotify(Audio.ALERT_SUPPORTRECEIVED);
                                                     }
                                                     break;
                                                 case 3:
@@ -1888,7 +1888,7 @@ namespace game3d
                                                                                 GameUI.portraitmsg = "We're outflanking the enemy in this firefight";
                                                                                 GameUI.portraiton = 2;
                                                                                 Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                                Audio.PlayUnitSound(1, 4);
+                                                                                Audio.PlayUnitSound(Audio.INF, Audio.FLANKING);
                                                                                 Audio.distance_multiplier = 1;
                                                                             }
                                                                         }
@@ -2156,7 +2156,7 @@ namespace game3d
                                                                             }
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
                                                                             {
-                                                                                Audio.VoiceNotify(7);
+                                                                                Audio.VoiceNotify(Audio.ALERT_TANKIMMOBILISED);
                                                                             }
 
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
@@ -2204,7 +2204,7 @@ namespace game3d
                                                                             }
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
                                                                             {
-                                                                                Audio.VoiceNotify(7);
+                                                                                Audio.VoiceNotify(Audio.ALERT_TANKIMMOBILISED);
                                                                             }
 
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
@@ -2383,7 +2383,7 @@ namespace game3d
                                                                         if (ship.random.NextDouble() < 0.0005)
                                                                         {
                                                                             Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                            Audio.PlayUnitSound(11, 11);
+                                                                            Audio.PlayUnitSound(Audio.COMBAT, Audio.COMBAT);
                                                                             Audio.distance_multiplier = 1;
                                                                         }
                                                                     }
@@ -2410,7 +2410,7 @@ namespace game3d
                                                                             if (unitarray[i].race == 1 && lastammo > 0)
                                                                             {
                                                                                 Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                                Audio.PlayUnitSound(1, 3);
+                                                                                Audio.PlayUnitSound(Audio.INF, Audio.NOAMMO);
                                                                                 Audio.distance_multiplier = 1;
                                                                                 unitarray[i].ping = 180;
                                                                             }
@@ -2512,7 +2512,7 @@ namespace game3d
 
                                                     Audio.Notification();
                                                     Audio.Building_Death();
-                                                    Audio.VoiceNotify(0);
+                                                    Audio.VoiceNotify(Audio.ALERT_BUILDINGLOST);
                                                     if (GameUI.portraitmsg == "")
                                                     {
                                                         GameUI.portraittime = 360;
@@ -3245,7 +3245,7 @@ namespace game3d
                                     if (ship.random.NextDouble() < 0.02)
                                     {
                                         Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                        Audio.PlayUnitSound(11, 11);
+                                        Audio.PlayUnitSound(Audio.COMBAT, Audio.COMBAT);
                                         Audio.distance_multiplier = 1;
                                     }
                                 }
