@@ -907,7 +907,7 @@ namespace game3d
                                                     if (unitarray[j3].hp < unitarray[j3].basehp)
                                                     {
                                                         dist = Raymath.Vector3Distance(unitarray[j3].pos, unitarray[i].pos);
-                                                        dist2 = 5 * GameUI.upgradelevel[0];
+                                                        dist2 = 5 * GameUI.upgradelevel[GameUI.upgrade_medic_range];
                                                         if (dist < 65 + dist2)
                                                         {
                                                             if (unitarray[i].leader > -1)
@@ -999,7 +999,7 @@ namespace game3d
                                             if (Building.buildingarray[j4].hp < Building.buildingarray[j4].basehp)
                                             {
                                                 endpos = new Vector3(Building.buildingarray[j4].x, 0, Building.buildingarray[j4].z);
-                                                dist2 = 5 * GameUI.upgradelevel[1];
+                                                dist2 = 5 * GameUI.upgradelevel[GameUI.upgrade_eng_range];
                                                 if (Raymath.Vector3Distance(endpos, unitarray[i].pos) < 65 + dist2)
                                                 {
                                                     unitarray[i].ordertoy = -35;
@@ -1780,7 +1780,7 @@ namespace game3d
                                                         }
 
                                                         // Upgrades let player units fire a bit further
-                                                        caradj = 1 + GameUI.upgradelevel[4] * 0.05f;
+                                                        caradj = 1 + GameUI.upgradelevel[GameUI.upgrade_firing_range] * 0.05f;
                                                         if (unitarray[i].race != 1)
                                                         {
                                                             caradj = 1;
@@ -1841,7 +1841,7 @@ namespace game3d
                                                                     damage /= 2;
                                                                     unitarray[j1].armourdeflected = -45;
                                                                 }
-                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[5];
+                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[GameUI.upgrade_basic_training];
                                                                 if (unitarray[j1].race != 1 || !(unitarray[j1].shiptype % 10 == 1))
                                                                 {
                                                                     damageadj = 1;
@@ -1904,7 +1904,7 @@ namespace game3d
                                                                     }
                                                                 }
 
-                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[6];
+                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[GameUI.upgrade_improved_armour];
                                                                 if (unitarray[j1].race != 1 || !(unitarray[j1].shiptype % 10 == 1))
                                                                 {
                                                                     damageadj = 1;
@@ -2099,7 +2099,7 @@ namespace game3d
                                                                         damage *= 0.15f;
                                                                     }
 
-                                                                    damageadj = 1 + 0.05f * GameUI.upgradelevel[3];
+                                                                    damageadj = 1 + 0.05f * GameUI.upgradelevel[GameUI.upgrade_better_ammo];
                                                                     if (unitarray[i].race != 1)
                                                                     {
                                                                         damageadj = 1;
@@ -2131,7 +2131,7 @@ namespace game3d
                                                                         if (unitarray[i].weaponmode == 2 && (unitarray[i].shiptype == 2 || unitarray[i].shiptype == 4))
                                                                         {
                                                                             m = ship.random.Next(1, 10);
-                                                                            if (m < GameUI.upgradelevel[7])
+                                                                            if (m < GameUI.upgradelevel[GameUI.upgrade_tank_armour])
                                                                             {
                                                                                 damage *= 0.1f;
                                                                             }
