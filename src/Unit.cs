@@ -1098,7 +1098,7 @@ namespace game3d
                                     unitarray[i].offy = -55;
                                 }
 
-                                if (Building.IsCategoryAlive(3) == 0)
+                                if (Building.IsCategoryAlive(Building.AIRTRAFFICCONTROL) == 0)
                                 {
                                     // Dropship building has been destroyed
                                     // Leave the scene
@@ -1110,7 +1110,7 @@ namespace game3d
                                 else
                                 {
 
-                                    if (unitarray[i].cargo > 0 && Building.IsCategoryAlive(3) != 0 && GameUI.requestdropship != 0)
+                                    if (unitarray[i].cargo > 0 && Building.IsCategoryAlive(Building.AIRTRAFFICCONTROL) != 0 && GameUI.requestdropship != 0)
                                     {
                                         // Player is calling for a dropship
                                         if (Math.Abs(unitarray[i].x) > 900 || Math.Abs(unitarray[i].z) > 900)
