@@ -1080,7 +1080,7 @@ namespace game3d
                                 // Dropships self-repair in one shot
                                 unitarray[i].hp = unitarray[i].basehp;
 
-                                if (unitarray[i].cargostate == 0)
+                                if (unitarray[i].cargostate == CARGOFLYING)
                                 {
                                     unitarray[i].offy = 0;
                                     if (unitarray[i].cargo <= 0)
@@ -1092,7 +1092,7 @@ namespace game3d
                                         unitarray[i].orderframe = 300;
                                     }
                                 }
-                                if (unitarray[i].cargostate == 2)
+                                if (unitarray[i].cargostate == CARGOUNLOAD)
                                 {
                                     // Deploy passengers
                                     unitarray[i].offy = -55;
@@ -1116,7 +1116,7 @@ namespace game3d
                                         if (Math.Abs(unitarray[i].x) > 900 || Math.Abs(unitarray[i].z) > 900)
                                         {
                                             // This dropship is a long way from HQ
-                                            unitarray[i].cargostate = 0;
+                                            unitarray[i].cargostate = CARGOFLYING;
                                             allclear = 1;
                                             if (ship.random.NextDouble() < 0.001 || allclear != 0)
                                             {
@@ -1135,44 +1135,44 @@ namespace game3d
                                         {
                                             switch (unitarray[i].cargostate)
                                             {
-                                                case 0:
+                                                case CARGOFLYING:
                                                     if (unitarray[i].cargo > 0)
                                                     {
-                                                        unitarray[i].cargostate = 1;
+                                                        unitarray[i].cargostate = CARGODESCENT;
                                                     }
                                                     break;
-                                                case 1:
+                                                case CARGODESCENT:
                                                     if (unitarray[i].offy > -55)
                                                     {
                                                         unitarray[i].offy -= 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 2;
+                                                        unitarray[i].cargostate = CARGOUNLOAD;
                                                     }
                                                     break;
-                                                case 2:
+                                                case CARGOUNLOAD:
                                                     if (unitarray[i].cargo <= 0)
                                                     {
-                                                        unitarray[i].cargostate = 3;
+                                                        unitarray[i].cargostate = CARGOASCENT;
                                                         Audio.VoiceNotify(Audio.ALERT_SUPPORTRECEIVED);
                                                     }
                                                     break;
-                                                case 3:
+                                                case CARGOASCENT:
                                                     if (unitarray[i].offy < 0)
                                                     {
                                                         unitarray[i].offy += 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 0;
+                                                        unitarray[i].cargostate = CARGOFLYING;
                                                     }
                                                     break;
                                             }
                                             // Dropship status can change during case statement
                                             if (unitarray[i].cargo <= 0)
                                             {
-                                                if (unitarray[i].cargostate == 0)
+                                                if (unitarray[i].cargostate == CARGOFLYING)
                                                 {
                                                     // Leave the scene
                                                     unitarray[i].ordertoy = -90;
@@ -1187,7 +1187,7 @@ namespace game3d
                                                 if (ship.random.NextDouble() < 0.04)
                                                 {
                                                     // Deploy soldiers one at a time
-                                                    if (unitarray[i].cargostate == 2)
+                                                    if (unitarray[i].cargostate == CARGOUNLOAD)
                                                     {
                                                         unitarray[i].cargo -= 1;
                                                         CARGODROP = i;
@@ -1211,38 +1211,38 @@ namespace game3d
                                         {
                                             switch (unitarray[i].cargostate)
                                             {
-                                                case 0:
+                                                case CARGOFLYING:
                                                     break;
-                                                case 1:
+                                                case CARGODESCENT:
                                                     if (unitarray[i].offy > -55)
                                                     {
                                                         unitarray[i].offy -= 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 2;
+                                                        unitarray[i].cargostate = CARGOUNLOAD;
                                                     }
                                                     break;
-                                                case 2:
+                                                case CARGOUNLOAD:
                                                     if (unitarray[i].cargo <= 0)
                                                     {
-                                                        unitarray[i].cargostate = 3;
+                                                        unitarray[i].cargostate = CARGOASCENT;
                                                         Audio.VoiceNotify(Audio.ALERT_SUPPORTRECEIVED);
                                                     }
                                                     break;
-                                                case 3:
+                                                case CARGOASCENT:
                                                     if (unitarray[i].offy < 0)
                                                     {
                                                         unitarray[i].offy += 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 0;
+                                                        unitarray[i].cargostate = CARGOFLYING;
                                                     }
                                                     break;
                                             }
 
-                                            if (unitarray[i].cargostate == 0)
+                                            if (unitarray[i].cargostate == CARGOFLYING)
                                             {
                                                 // Leave the scene
                                                 unitarray[i].ordertoy = -90;
