@@ -482,7 +482,7 @@ namespace game3d
                                 unitarray[i].levelmsgtime = 0;
                             }
 
-                            if (unitarray[i].soldiertype == 3)
+                            if (unitarray[i].soldiertype == SERGEANT)
                             {
                                 // Sergeant down - the first squad member found takes over
                                 if (GameUI.portraitmsg == "")
@@ -807,7 +807,7 @@ namespace game3d
                             {
                                 if (unitarray[i].levelmsg == "Sarge is down!")
                                 {
-                                    unitarray[i].soldiertype = 3;
+                                    unitarray[i].soldiertype = SERGEANT;
                                     unitarray[i].rank = "Sgt.";
                                 }
                             }
@@ -891,7 +891,7 @@ namespace game3d
                         else
                         {
                             // Medics wander up to units that need healing
-                            if (unitarray[i].soldiertype == 1)
+                            if (unitarray[i].soldiertype == MEDIC)
                             {
                                 if (ship.random.NextDouble() < 0.02)
                                 {
@@ -986,7 +986,7 @@ namespace game3d
                             }
 
                             // Engineers repair damaged buildings nearby
-                            if (unitarray[i].soldiertype == 2)
+                            if (unitarray[i].soldiertype == ENGINEER)
                             {
                                 b1 = 0;
                                 if (ship.random.NextDouble() < 0.02)
@@ -1509,7 +1509,7 @@ namespace game3d
                                                                                 }
                                                                             }
 
-                                                                            if (unitarray[i].soldiertype == 3)
+                                                                            if (unitarray[i].soldiertype == SERGEANT)
                                                                             {
                                                                                 // Sergeant bonus
                                                                                 damage *= 1.33f;
@@ -2019,7 +2019,7 @@ namespace game3d
                                                                         }
                                                                     }
 
-                                                                    if (unitarray[i].soldiertype == 4)
+                                                                    if (unitarray[i].soldiertype == HEAVY)
                                                                     {
                                                                         // Heavy gunners do little damage to infantry
                                                                         // but a lot to vehicles
@@ -2037,11 +2037,11 @@ namespace game3d
                                                                             damage *= 5;
                                                                         }
                                                                     }
-                                                                    if (unitarray[i].soldiertype == 1) // Medic
+                                                                    if (unitarray[i].soldiertype == MEDIC) // Medic
                                                                     {
                                                                         damage *= 0.33f; // Medics shouldn't be too effective
                                                                     }
-                                                                    if (unitarray[i].soldiertype == 2) // Engineer
+                                                                    if (unitarray[i].soldiertype == ENGINEER) // Engineer
                                                                     {
                                                                         damage *= 0.33f; // Engineers shouldn't be too effective
                                                                     }
@@ -2053,7 +2053,7 @@ namespace game3d
                                                                         }
                                                                     }
 
-                                                                    if (unitarray[i].soldiertype == 3)
+                                                                    if (unitarray[i].soldiertype == SERGEANT)
                                                                     {
                                                                         // Sergeant bonus
                                                                         damage *= 1.33f;
@@ -2315,7 +2315,7 @@ namespace game3d
                                                                     }
 
                                                                     // Force smoketrail on heavy gunners firing at vehicles
-                                                                    if ((unitarray[i].shiptype % 10) == 1 && (unitarray[j1].shiptype % 10) != 1 && unitarray[i].soldiertype == 4)
+                                                                    if ((unitarray[i].shiptype % 10) == 1 && (unitarray[j1].shiptype % 10) != 1 && unitarray[i].soldiertype == HEAVY)
                                                                     {
                                                                         lasers.SMOKETRAIL = 1;
                                                                     }
