@@ -46,7 +46,6 @@ namespace game3d
             int b1;
             int notarget;
             int mode;
-            int oc;
             int splashtargets;
             int smokecanisters;
             int lastammo;
@@ -2195,8 +2194,7 @@ namespace game3d
 
                                                                     if (unitarray[j1].shiptype == 4)
                                                                     {
-                                                                        oc = (int)GameUI.snowing * 3;
-                                                                        if (random.Next(0, 100) < 5 + oc)
+                                                                        if (random.Next(0, 100) < 5 + (int)GameUI.snowing * 3)
                                                                         {
                                                                             if (unitarray[j1].immobilised == 0)
                                                                             {
