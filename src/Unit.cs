@@ -756,7 +756,7 @@ namespace game3d
                                             unitarray[i].pos = new Vector3(unitarray[i].x, 0, unitarray[i].z);
                                             unitarray[i].pathblockedtime = pblock;
 
-                                            // Humvees can ram tank traps
+                                            // The boss mech can ram tank traps
                                             if (unitarray[i].shiptype == 6)
                                             {
                                                 Obstacle.obstaclearray[j1].hp = 0;
@@ -1731,7 +1731,7 @@ namespace game3d
                                                                 {
                                                                     if (unitarray[j1].shiptype == 5)
                                                                     {
-                                                                        // Only occasionally used against anti-tank tanks
+                                                                        // Only occasionally used against anti-tank walkers
                                                                         if (ship.random.Next(0, 100) > 10)
                                                                         {
                                                                             continue;
@@ -2083,7 +2083,7 @@ namespace game3d
 
                                                                     if (unitarray[i].shiptype == 5 && (unitarray[j1].shiptype == 2 || unitarray[j1].shiptype == 4))
                                                                     {
-                                                                        // Anti tank tanks kill hovertanks/e-tanks quickly
+                                                                        // Anti tank walkers kill hovertanks/e-tanks quickly
                                                                         damage *= 4;
                                                                     }
 
@@ -2329,7 +2329,7 @@ namespace game3d
                                                                         }
                                                                         if (unitarray[i].shiptype == 6)
                                                                         {
-                                                                            // Two rear-mounted MGs on a humvee
+                                                                            // The boss mech's two guns sit further apart
                                                                             anti_tank_adj = 7;
                                                                         }
                                                                         Vector3 normvec = Raymath.Vector3Normalize(Raymath.Vector3Subtract(unitarray[j1].pos, unitarray[i].pos));
@@ -2827,7 +2827,7 @@ namespace game3d
                                 }
 
 
-                                // Anti-tank tanks are a bit slower
+                                // Anti-tank walkers are a bit slower
                                 if (unitarray[i].shiptype == 5)
                                 {
                                     f2 *= 0.9f;
@@ -2842,7 +2842,7 @@ namespace game3d
                                 }
                                 if (unitarray[i].shiptype == 6)
                                 {
-                                    // Humvee
+                                    // Boss mech
                                     f2 *= (0.7f / 2.0f);
                                 }
 
@@ -3388,13 +3388,13 @@ namespace game3d
                                     unitarray[i].aframe = 920;
                                 }
 
-                                // Anti-tank tank single frame animation
+                                // Anti-tank walker single frame animation
                                 if (unitarray[i].shiptype == 5)
                                 {
                                     unitarray[i].aframe = 60;
                                 }
 
-                                // Humvee standing around animation
+                                // Boss mech standing around animation
                                 if (unitarray[i].shiptype == 6)
                                 {
                                     if (unitarray[i].aframe > 2179)
@@ -3689,7 +3689,7 @@ namespace game3d
                             }
                         }
 
-                        if (unitarray[i].shiptype == 6) // humvee
+                        if (unitarray[i].shiptype == 6) // boss mech
                         {
                             if (unitarray[i].aframe >= 1 && unitarray[i].aframe <= 60)
                             {
@@ -3733,7 +3733,7 @@ namespace game3d
                                 unitarray[i].aframe = 60;
                             }
 
-                            if (unitarray[i].shiptype == 6) // humvee
+                            if (unitarray[i].shiptype == 6) // boss mech
                             {
                                 unitarray[i].aframe = 1980;
                                 if (unitarray[i].amode == 100)
