@@ -46,7 +46,6 @@ namespace game3d
             int b1;
             int notarget;
             int mode;
-            int oc;
             int splashtargets;
             int smokecanisters;
             int lastammo;
@@ -244,7 +243,7 @@ namespace game3d
                         {
                             // Play "we're badly hurt" sound here
                             Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                            Audio.PlayUnitSound(MAXSELECT, MAXSELECT);
+                            Audio.PlayUnitSound(Audio.CRYMEDIC, Audio.CRYMEDIC);
                             Audio.distance_multiplier = 1;
                             unitarray[i].ping = 180;
                         }
@@ -309,7 +308,7 @@ namespace game3d
                                                                 if (ship.random.NextDouble() < 0.02)
                                                                 {
                                                                     Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                    Audio.PlayUnitSound(11, 11);
+                                                                    Audio.PlayUnitSound(Audio.COMBAT, Audio.COMBAT);
                                                                     Audio.distance_multiplier = 1;
                                                                 }
                                                             }
@@ -409,7 +408,7 @@ namespace game3d
                 }
 
                 // Sentry guns fire faster
-                if (unitarray[i].shiptype == MAXSELECT)
+                if (unitarray[i].shiptype == SENTRY)
                 {
                     unitarray[i].firetime = 12;
                 }
@@ -482,7 +481,7 @@ namespace game3d
                                 unitarray[i].levelmsgtime = 0;
                             }
 
-                            if (unitarray[i].soldiertype == 3)
+                            if (unitarray[i].soldiertype == SERGEANT)
                             {
                                 // Sergeant down - the first squad member found takes over
                                 if (GameUI.portraitmsg == "")
@@ -595,7 +594,7 @@ namespace game3d
                         unitarray[i].pos = new Vector3(unitarray[i].x, 0, unitarray[i].z);
 
                         // Need to check if another unit is trying to push this one away
-                        if (unitarray[i].shiptype != 3 && unitarray[i].amode != 2 && unitarray[i].shiptype != MAXSELECT)
+                        if (unitarray[i].shiptype != 3 && unitarray[i].amode != 2 && unitarray[i].shiptype != SENTRY)
                         {
                             j = 0;
 
@@ -757,7 +756,7 @@ namespace game3d
                                             unitarray[i].pos = new Vector3(unitarray[i].x, 0, unitarray[i].z);
                                             unitarray[i].pathblockedtime = pblock;
 
-                                            // Humvees can ram tank traps
+                                            // The boss mech can ram tank traps
                                             if (unitarray[i].shiptype == 6)
                                             {
                                                 Obstacle.obstaclearray[j1].hp = 0;
@@ -807,7 +806,7 @@ namespace game3d
                             {
                                 if (unitarray[i].levelmsg == "Sarge is down!")
                                 {
-                                    unitarray[i].soldiertype = 3;
+                                    unitarray[i].soldiertype = SERGEANT;
                                     unitarray[i].rank = "Sgt.";
                                 }
                             }
@@ -891,7 +890,7 @@ namespace game3d
                         else
                         {
                             // Medics wander up to units that need healing
-                            if (unitarray[i].soldiertype == 1)
+                            if (unitarray[i].soldiertype == MEDIC)
                             {
                                 if (ship.random.NextDouble() < 0.02)
                                 {
@@ -907,7 +906,7 @@ namespace game3d
                                                     if (unitarray[j3].hp < unitarray[j3].basehp)
                                                     {
                                                         dist = Raymath.Vector3Distance(unitarray[j3].pos, unitarray[i].pos);
-                                                        dist2 = 5 * GameUI.upgradelevel[0];
+                                                        dist2 = 5 * GameUI.upgradelevel[GameUI.upgrade_medic_range];
                                                         if (dist < 65 + dist2)
                                                         {
                                                             if (unitarray[i].leader > -1)
@@ -986,7 +985,7 @@ namespace game3d
                             }
 
                             // Engineers repair damaged buildings nearby
-                            if (unitarray[i].soldiertype == 2)
+                            if (unitarray[i].soldiertype == ENGINEER)
                             {
                                 b1 = 0;
                                 if (ship.random.NextDouble() < 0.02)
@@ -999,7 +998,7 @@ namespace game3d
                                             if (Building.buildingarray[j4].hp < Building.buildingarray[j4].basehp)
                                             {
                                                 endpos = new Vector3(Building.buildingarray[j4].x, 0, Building.buildingarray[j4].z);
-                                                dist2 = 5 * GameUI.upgradelevel[1];
+                                                dist2 = 5 * GameUI.upgradelevel[GameUI.upgrade_eng_range];
                                                 if (Raymath.Vector3Distance(endpos, unitarray[i].pos) < 65 + dist2)
                                                 {
                                                     unitarray[i].ordertoy = -35;
@@ -1039,7 +1038,7 @@ namespace game3d
                                         {
                                             if (unitarray[j5].race == 1)
                                             {
-                                                if (unitarray[j5].shiptype == 2 || unitarray[j5].shiptype == 5 || unitarray[j5].shiptype == MAXSELECT)
+                                                if (unitarray[j5].shiptype == 2 || unitarray[j5].shiptype == 5 || unitarray[j5].shiptype == SENTRY)
                                                 {
                                                     if (unitarray[j5].hp > 0)
                                                     {
@@ -1080,7 +1079,7 @@ namespace game3d
                                 // Dropships self-repair in one shot
                                 unitarray[i].hp = unitarray[i].basehp;
 
-                                if (unitarray[i].cargostate == 0)
+                                if (unitarray[i].cargostate == CARGOFLYING)
                                 {
                                     unitarray[i].offy = 0;
                                     if (unitarray[i].cargo <= 0)
@@ -1092,13 +1091,13 @@ namespace game3d
                                         unitarray[i].orderframe = 300;
                                     }
                                 }
-                                if (unitarray[i].cargostate == 2)
+                                if (unitarray[i].cargostate == CARGOUNLOAD)
                                 {
                                     // Deploy passengers
                                     unitarray[i].offy = -55;
                                 }
 
-                                if (Building.IsCategoryAlive(3) == 0)
+                                if (Building.IsCategoryAlive(Building.AIRTRAFFICCONTROL) == 0)
                                 {
                                     // Dropship building has been destroyed
                                     // Leave the scene
@@ -1110,13 +1109,13 @@ namespace game3d
                                 else
                                 {
 
-                                    if (unitarray[i].cargo > 0 && Building.IsCategoryAlive(3) != 0 && GameUI.requestdropship != 0)
+                                    if (unitarray[i].cargo > 0 && Building.IsCategoryAlive(Building.AIRTRAFFICCONTROL) != 0 && GameUI.requestdropship != 0)
                                     {
                                         // Player is calling for a dropship
                                         if (Math.Abs(unitarray[i].x) > 900 || Math.Abs(unitarray[i].z) > 900)
                                         {
                                             // This dropship is a long way from HQ
-                                            unitarray[i].cargostate = 0;
+                                            unitarray[i].cargostate = CARGOFLYING;
                                             allclear = 1;
                                             if (ship.random.NextDouble() < 0.001 || allclear != 0)
                                             {
@@ -1135,44 +1134,44 @@ namespace game3d
                                         {
                                             switch (unitarray[i].cargostate)
                                             {
-                                                case 0:
+                                                case CARGOFLYING:
                                                     if (unitarray[i].cargo > 0)
                                                     {
-                                                        unitarray[i].cargostate = 1;
+                                                        unitarray[i].cargostate = CARGODESCENT;
                                                     }
                                                     break;
-                                                case 1:
+                                                case CARGODESCENT:
                                                     if (unitarray[i].offy > -55)
                                                     {
                                                         unitarray[i].offy -= 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 2;
+                                                        unitarray[i].cargostate = CARGOUNLOAD;
                                                     }
                                                     break;
-                                                case 2:
+                                                case CARGOUNLOAD:
                                                     if (unitarray[i].cargo <= 0)
                                                     {
-                                                        unitarray[i].cargostate = 3;
-                                                        Audio.VoiceNotify(6);
+                                                        unitarray[i].cargostate = CARGOASCENT;
+                                                        Audio.VoiceNotify(Audio.ALERT_SUPPORTRECEIVED);
                                                     }
                                                     break;
-                                                case 3:
+                                                case CARGOASCENT:
                                                     if (unitarray[i].offy < 0)
                                                     {
                                                         unitarray[i].offy += 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 0;
+                                                        unitarray[i].cargostate = CARGOFLYING;
                                                     }
                                                     break;
                                             }
                                             // Dropship status can change during case statement
                                             if (unitarray[i].cargo <= 0)
                                             {
-                                                if (unitarray[i].cargostate == 0)
+                                                if (unitarray[i].cargostate == CARGOFLYING)
                                                 {
                                                     // Leave the scene
                                                     unitarray[i].ordertoy = -90;
@@ -1187,7 +1186,7 @@ namespace game3d
                                                 if (ship.random.NextDouble() < 0.04)
                                                 {
                                                     // Deploy soldiers one at a time
-                                                    if (unitarray[i].cargostate == 2)
+                                                    if (unitarray[i].cargostate == CARGOUNLOAD)
                                                     {
                                                         unitarray[i].cargo -= 1;
                                                         CARGODROP = i;
@@ -1211,38 +1210,38 @@ namespace game3d
                                         {
                                             switch (unitarray[i].cargostate)
                                             {
-                                                case 0:
+                                                case CARGOFLYING:
                                                     break;
-                                                case 1:
+                                                case CARGODESCENT:
                                                     if (unitarray[i].offy > -55)
                                                     {
                                                         unitarray[i].offy -= 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 2;
+                                                        unitarray[i].cargostate = CARGOUNLOAD;
                                                     }
                                                     break;
-                                                case 2:
+                                                case CARGOUNLOAD:
                                                     if (unitarray[i].cargo <= 0)
                                                     {
-                                                        unitarray[i].cargostate = 3;
-                                                        Audio.VoiceNotify(6);
+                                                        unitarray[i].cargostate = CARGOASCENT;
+                                                        Audio.VoiceNotify(Audio.ALERT_SUPPORTRECEIVED);
                                                     }
                                                     break;
-                                                case 3:
+                                                case CARGOASCENT:
                                                     if (unitarray[i].offy < 0)
                                                     {
                                                         unitarray[i].offy += 0.5f;
                                                     }
                                                     else
                                                     {
-                                                        unitarray[i].cargostate = 0;
+                                                        unitarray[i].cargostate = CARGOFLYING;
                                                     }
                                                     break;
                                             }
 
-                                            if (unitarray[i].cargostate == 0)
+                                            if (unitarray[i].cargostate == CARGOFLYING)
                                             {
                                                 // Leave the scene
                                                 unitarray[i].ordertoy = -90;
@@ -1509,7 +1508,7 @@ namespace game3d
                                                                                 }
                                                                             }
 
-                                                                            if (unitarray[i].soldiertype == 3)
+                                                                            if (unitarray[i].soldiertype == SERGEANT)
                                                                             {
                                                                                 // Sergeant bonus
                                                                                 damage *= 1.33f;
@@ -1540,7 +1539,7 @@ namespace game3d
                                                                                     {
                                                                                         if (unitarray[j2].shiptype != 4)
                                                                                         {
-                                                                                            if (unitarray[j2].shiptype != MAXSELECT)
+                                                                                            if (unitarray[j2].shiptype != SENTRY)
                                                                                             {
                                                                                                 if (unitarray[j2].amode != 3)
                                                                                                 {
@@ -1613,7 +1612,7 @@ namespace game3d
                                                                                 explosion.createexplosiononground(unitarray[j1].x + random.Next(-10, 10), 0.01f, unitarray[j1].z + random.Next(-10, 10), ship.random.Next(1, 3));
                                                                             }
 
-                                                                            if (unitarray[j1].shiptype == 2 || unitarray[j1].shiptype == 4 || unitarray[j1].shiptype == 5 || unitarray[j1].shiptype == MAXSELECT || unitarray[j1].shiptype == 6)
+                                                                            if (unitarray[j1].shiptype == 2 || unitarray[j1].shiptype == 4 || unitarray[j1].shiptype == 5 || unitarray[j1].shiptype == SENTRY || unitarray[j1].shiptype == 6)
                                                                             {
                                                                                 for (j2 = 0; j2 < 3; j2++)
                                                                                 {
@@ -1732,7 +1731,7 @@ namespace game3d
                                                                 {
                                                                     if (unitarray[j1].shiptype == 5)
                                                                     {
-                                                                        // Only occasionally used against anti-tank tanks
+                                                                        // Only occasionally used against anti-tank walkers
                                                                         if (ship.random.Next(0, 100) > 10)
                                                                         {
                                                                             continue;
@@ -1780,7 +1779,7 @@ namespace game3d
                                                         }
 
                                                         // Upgrades let player units fire a bit further
-                                                        caradj = 1 + GameUI.upgradelevel[4] * 0.05f;
+                                                        caradj = 1 + GameUI.upgradelevel[GameUI.upgrade_firing_range] * 0.05f;
                                                         if (unitarray[i].race != 1)
                                                         {
                                                             caradj = 1;
@@ -1841,7 +1840,7 @@ namespace game3d
                                                                     damage /= 2;
                                                                     unitarray[j1].armourdeflected = -45;
                                                                 }
-                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[5];
+                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[GameUI.upgrade_basic_training];
                                                                 if (unitarray[j1].race != 1 || !(unitarray[j1].shiptype % 10 == 1))
                                                                 {
                                                                     damageadj = 1;
@@ -1888,7 +1887,7 @@ namespace game3d
                                                                                 GameUI.portraitmsg = "We're outflanking the enemy in this firefight";
                                                                                 GameUI.portraiton = 2;
                                                                                 Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                                Audio.PlayUnitSound(1, 4);
+                                                                                Audio.PlayUnitSound(Audio.INF, Audio.FLANKING);
                                                                                 Audio.distance_multiplier = 1;
                                                                             }
                                                                         }
@@ -1904,7 +1903,7 @@ namespace game3d
                                                                     }
                                                                 }
 
-                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[6];
+                                                                damageadj = 1 + 0.05f * GameUI.upgradelevel[GameUI.upgrade_improved_armour];
                                                                 if (unitarray[j1].race != 1 || !(unitarray[j1].shiptype % 10 == 1))
                                                                 {
                                                                     damageadj = 1;
@@ -1926,7 +1925,7 @@ namespace game3d
                                                                                 {
                                                                                     if (unitarray[j2].shiptype != 4)
                                                                                     {
-                                                                                        if (unitarray[j2].shiptype != MAXSELECT)
+                                                                                        if (unitarray[j2].shiptype != SENTRY)
                                                                                         {
                                                                                             if (unitarray[j2].amode != 3)
                                                                                             {
@@ -2019,7 +2018,7 @@ namespace game3d
                                                                         }
                                                                     }
 
-                                                                    if (unitarray[i].soldiertype == 4)
+                                                                    if (unitarray[i].soldiertype == HEAVY)
                                                                     {
                                                                         // Heavy gunners do little damage to infantry
                                                                         // but a lot to vehicles
@@ -2037,11 +2036,11 @@ namespace game3d
                                                                             damage *= 5;
                                                                         }
                                                                     }
-                                                                    if (unitarray[i].soldiertype == 1) // Medic
+                                                                    if (unitarray[i].soldiertype == MEDIC) // Medic
                                                                     {
                                                                         damage *= 0.33f; // Medics shouldn't be too effective
                                                                     }
-                                                                    if (unitarray[i].soldiertype == 2) // Engineer
+                                                                    if (unitarray[i].soldiertype == ENGINEER) // Engineer
                                                                     {
                                                                         damage *= 0.33f; // Engineers shouldn't be too effective
                                                                     }
@@ -2053,7 +2052,7 @@ namespace game3d
                                                                         }
                                                                     }
 
-                                                                    if (unitarray[i].soldiertype == 3)
+                                                                    if (unitarray[i].soldiertype == SERGEANT)
                                                                     {
                                                                         // Sergeant bonus
                                                                         damage *= 1.33f;
@@ -2084,7 +2083,7 @@ namespace game3d
 
                                                                     if (unitarray[i].shiptype == 5 && (unitarray[j1].shiptype == 2 || unitarray[j1].shiptype == 4))
                                                                     {
-                                                                        // Anti tank tanks kill hovertanks/e-tanks quickly
+                                                                        // Anti tank walkers kill hovertanks/e-tanks quickly
                                                                         damage *= 4;
                                                                     }
 
@@ -2093,13 +2092,13 @@ namespace game3d
                                                                         // Ammo-less soldiers are much less effective
                                                                         damage *= 0.333f;
                                                                     }
-                                                                    if (unitarray[i].ammo <= 0 && unitarray[i].shiptype == MAXSELECT)
+                                                                    if (unitarray[i].ammo <= 0 && unitarray[i].shiptype == SENTRY)
                                                                     {
                                                                         // Ammo-less sentry guns are much less effective
                                                                         damage *= 0.15f;
                                                                     }
 
-                                                                    damageadj = 1 + 0.05f * GameUI.upgradelevel[3];
+                                                                    damageadj = 1 + 0.05f * GameUI.upgradelevel[GameUI.upgrade_better_ammo];
                                                                     if (unitarray[i].race != 1)
                                                                     {
                                                                         damageadj = 1;
@@ -2131,7 +2130,7 @@ namespace game3d
                                                                         if (unitarray[i].weaponmode == 2 && (unitarray[i].shiptype == 2 || unitarray[i].shiptype == 4))
                                                                         {
                                                                             m = ship.random.Next(1, 10);
-                                                                            if (m < GameUI.upgradelevel[7])
+                                                                            if (m < GameUI.upgradelevel[GameUI.upgrade_tank_armour])
                                                                             {
                                                                                 damage *= 0.1f;
                                                                             }
@@ -2156,7 +2155,7 @@ namespace game3d
                                                                             }
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
                                                                             {
-                                                                                Audio.VoiceNotify(7);
+                                                                                Audio.VoiceNotify(Audio.ALERT_TANKIMMOBILISED);
                                                                             }
 
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
@@ -2195,8 +2194,7 @@ namespace game3d
 
                                                                     if (unitarray[j1].shiptype == 4)
                                                                     {
-                                                                        oc = (int)GameUI.snowing * 3;
-                                                                        if (random.Next(0, 100) < 5 + oc)
+                                                                        if (random.Next(0, 100) < 5 + (int)GameUI.snowing * 3)
                                                                         {
                                                                             if (unitarray[j1].immobilised == 0)
                                                                             {
@@ -2204,7 +2202,7 @@ namespace game3d
                                                                             }
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
                                                                             {
-                                                                                Audio.VoiceNotify(7);
+                                                                                Audio.VoiceNotify(Audio.ALERT_TANKIMMOBILISED);
                                                                             }
 
                                                                             if (unitarray[j1].immobilised == 0 && unitarray[j1].race == 1)
@@ -2315,13 +2313,13 @@ namespace game3d
                                                                     }
 
                                                                     // Force smoketrail on heavy gunners firing at vehicles
-                                                                    if ((unitarray[i].shiptype % 10) == 1 && (unitarray[j1].shiptype % 10) != 1 && unitarray[i].soldiertype == 4)
+                                                                    if ((unitarray[i].shiptype % 10) == 1 && (unitarray[j1].shiptype % 10) != 1 && unitarray[i].soldiertype == HEAVY)
                                                                     {
                                                                         lasers.SMOKETRAIL = 1;
                                                                     }
 
                                                                     // Reposition laser origin for left / right barrel fire.
-                                                                    if ((unitarray[i].shiptype == MAXSELECT) || unitarray[i].shiptype == 5 || (unitarray[i].shiptype == 6))
+                                                                    if ((unitarray[i].shiptype == SENTRY) || unitarray[i].shiptype == 5 || (unitarray[i].shiptype == 6))
                                                                     {
                                                                         lasers.STARTY = 9;
                                                                         float anti_tank_adj = 4;
@@ -2331,7 +2329,7 @@ namespace game3d
                                                                         }
                                                                         if (unitarray[i].shiptype == 6)
                                                                         {
-                                                                            // Two rear-mounted MGs on a humvee
+                                                                            // The boss mech's two guns sit further apart
                                                                             anti_tank_adj = 7;
                                                                         }
                                                                         Vector3 normvec = Raymath.Vector3Normalize(Raymath.Vector3Subtract(unitarray[j1].pos, unitarray[i].pos));
@@ -2383,7 +2381,7 @@ namespace game3d
                                                                         if (ship.random.NextDouble() < 0.0005)
                                                                         {
                                                                             Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                            Audio.PlayUnitSound(11, 11);
+                                                                            Audio.PlayUnitSound(Audio.COMBAT, Audio.COMBAT);
                                                                             Audio.distance_multiplier = 1;
                                                                         }
                                                                     }
@@ -2393,7 +2391,7 @@ namespace game3d
                                                                     }
 
                                                                     // Magazine management
-                                                                    if ((unitarray[i].shiptype == 1 || unitarray[i].shiptype == MAXSELECT) && unitarray[i].race == 1)
+                                                                    if ((unitarray[i].shiptype == 1 || unitarray[i].shiptype == SENTRY) && unitarray[i].race == 1)
                                                                     {
                                                                         lastammo = unitarray[i].ammo;
                                                                         if (Program.cheat == 0)
@@ -2410,7 +2408,7 @@ namespace game3d
                                                                             if (unitarray[i].race == 1 && lastammo > 0)
                                                                             {
                                                                                 Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                                                                Audio.PlayUnitSound(1, 3);
+                                                                                Audio.PlayUnitSound(Audio.INF, Audio.NOAMMO);
                                                                                 Audio.distance_multiplier = 1;
                                                                                 unitarray[i].ping = 180;
                                                                             }
@@ -2424,7 +2422,7 @@ namespace game3d
                                                             }
                                                             break;
                                                         }
-                                                        if ((d < unitarray[i].firerange * 1.75 || unitarray[i].race == 2 || (unitarray[i].shiptype == 11 && d < 135)) && unitarray[i].shiptype != MAXSELECT)
+                                                        if ((d < unitarray[i].firerange * 1.75 || unitarray[i].race == 2 || (unitarray[i].shiptype == 11 && d < 135)) && unitarray[i].shiptype != SENTRY)
                                                         {
                                                             // Move towards the target
                                                             v4 = Raymath.Vector3Add(unitarray[i].pos, Raymath.Vector3Scale(Raymath.Vector3Normalize(Raymath.Vector3Subtract(unitarray[j1].pos, unitarray[i].pos)), d / 2.0f));
@@ -2512,7 +2510,7 @@ namespace game3d
 
                                                     Audio.Notification();
                                                     Audio.Building_Death();
-                                                    Audio.VoiceNotify(0);
+                                                    Audio.VoiceNotify(Audio.ALERT_BUILDINGLOST);
                                                     if (GameUI.portraitmsg == "")
                                                     {
                                                         GameUI.portraittime = 360;
@@ -2606,7 +2604,7 @@ namespace game3d
                         if (notarget == 1)
                         {
                             // Position soldier in relation to squad leader
-                            if (unitarray[i].race == 1 && unitarray[i].shiptype != MAXSELECT && unitarray[i].shiptype != 3)
+                            if (unitarray[i].race == 1 && unitarray[i].shiptype != SENTRY && unitarray[i].shiptype != 3)
                             {
                                 if (unitarray[i].leader > -1)
                                 {
@@ -2786,14 +2784,14 @@ namespace game3d
                         }
 
                         // Sentry guns never move
-                        if (unitarray[i].shiptype == MAXSELECT)
+                        if (unitarray[i].shiptype == SENTRY)
                         {
                             unitarray[i].ordertoy = -200;
                             unitarray[i].orderframe = 0;
                         }
 
                         // Vectors of motion
-                        if (unitarray[i].ordertoy > -100 && unitarray[i].commanddelay <= 0 && unitarray[i].shiptype != MAXSELECT)
+                        if (unitarray[i].ordertoy > -100 && unitarray[i].commanddelay <= 0 && unitarray[i].shiptype != SENTRY)
                         {
                             // Need to go elsewhere
 
@@ -2829,7 +2827,7 @@ namespace game3d
                                 }
 
 
-                                // Anti-tank tanks are a bit slower
+                                // Anti-tank walkers are a bit slower
                                 if (unitarray[i].shiptype == 5)
                                 {
                                     f2 *= 0.9f;
@@ -2844,7 +2842,7 @@ namespace game3d
                                 }
                                 if (unitarray[i].shiptype == 6)
                                 {
-                                    // Humvee
+                                    // Boss mech
                                     f2 *= (0.7f / 2.0f);
                                 }
 
@@ -3044,7 +3042,7 @@ namespace game3d
                         else
                         {
                             // Don't slide around too much
-                            if (unitarray[i].shiptype != MAXSELECT && unitarray[i].shiptype != 3)
+                            if (unitarray[i].shiptype != SENTRY && unitarray[i].shiptype != 3)
                             {
                                 if (unitarray[i].shiptype % 10 != 1 && unitarray[i].shiptype != 5)
                                 {
@@ -3179,7 +3177,7 @@ namespace game3d
                                     unitarray[i].worktype = -1;
 
 
-                                    GameUI.BuildUnit(MAXSELECT);
+                                    GameUI.BuildUnit(SENTRY);
 
 
                                     GameUI.msgtime = 120;
@@ -3245,7 +3243,7 @@ namespace game3d
                                     if (ship.random.NextDouble() < 0.02)
                                     {
                                         Audio.CalculateDistanceMultiplier(Program.demomode, unitarray[i].x, unitarray[i].y, unitarray[i].z);
-                                        Audio.PlayUnitSound(11, 11);
+                                        Audio.PlayUnitSound(Audio.COMBAT, Audio.COMBAT);
                                         Audio.distance_multiplier = 1;
                                     }
                                 }
@@ -3332,7 +3330,7 @@ namespace game3d
                                 }
                             }
 
-                            if (unitarray[i].amode == MAXSELECT)
+                            if (unitarray[i].amode == 12)
                             {
                                 if (unitarray[i].aframe < 2810)
                                 {
@@ -3390,13 +3388,13 @@ namespace game3d
                                     unitarray[i].aframe = 920;
                                 }
 
-                                // Anti-tank tank single frame animation
+                                // Anti-tank walker single frame animation
                                 if (unitarray[i].shiptype == 5)
                                 {
                                     unitarray[i].aframe = 60;
                                 }
 
-                                // Humvee standing around animation
+                                // Boss mech standing around animation
                                 if (unitarray[i].shiptype == 6)
                                 {
                                     if (unitarray[i].aframe > 2179)
@@ -3691,7 +3689,7 @@ namespace game3d
                             }
                         }
 
-                        if (unitarray[i].shiptype == 6) // humvee
+                        if (unitarray[i].shiptype == 6) // boss mech
                         {
                             if (unitarray[i].aframe >= 1 && unitarray[i].aframe <= 60)
                             {
@@ -3721,7 +3719,7 @@ namespace game3d
                         }
 
                         // Units without these animations are left alone
-                        if (unitarray[i].shiptype == 2 || unitarray[i].shiptype == 3 || unitarray[i].shiptype == 4 || unitarray[i].shiptype == MAXSELECT)
+                        if (unitarray[i].shiptype == 2 || unitarray[i].shiptype == 3 || unitarray[i].shiptype == 4 || unitarray[i].shiptype == SENTRY)
                         {
                             na1 = 1;
                         }
@@ -3735,7 +3733,7 @@ namespace game3d
                                 unitarray[i].aframe = 60;
                             }
 
-                            if (unitarray[i].shiptype == 6) // humvee
+                            if (unitarray[i].shiptype == 6) // boss mech
                             {
                                 unitarray[i].aframe = 1980;
                                 if (unitarray[i].amode == 100)
