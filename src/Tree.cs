@@ -129,7 +129,7 @@ namespace game3d
                 trees[i].camdist = Raymath.Vector3Distance(camera.Position, new Vector3(trees[i].x, trees[i].y, trees[i].z));
                 if (trees[i].isbush == 0)
                 {
-                    if (trees[i].collisions > 180 && Program.gamestate == 4)
+                    if (trees[i].collisions > 180 && Program.gamestate == Program.GROUNDBATTLE)
                     {
                         trees[i].radius = -100;
                     }
