@@ -50,9 +50,9 @@ namespace game3d
 
             skyshader = LoadShader("media/shaders/skyvshader.vs", "media/shaders/skyfshader.fs");
 
-            int i3 = GetShaderLocation(skyshader, "debuglighting");
-            int i4 = Program.debuglighting;
-            SetShaderValueV(skyshader, i3, &i4, ShaderUniformDataType.Int, 1);
+            int skydebug = GetShaderLocation(skyshader, "debuglighting");
+            int skydebugval = Program.debuglighting;
+            SetShaderValueV(skyshader, skydebug, &skydebugval, ShaderUniformDataType.Int, 1);
             UnloadHelper.AddShader(skyshader);
             skymodelMatrix = GetShaderLocation(skyshader, "modelMatrix");
             skyprojectionMatrix = GetShaderLocation(skyshader, "projectionMatrix");
@@ -74,9 +74,9 @@ namespace game3d
                 {
                     shader = LoadShader("media/shaders/basicvertexshadersnowing.vs",
                         "media/shaders/diffusepixelshader_withambientoption_withnoise2a.fs"); 
-                    int i1 = GetShaderLocation(shader, "debuglighting");
-                    int i2 = Program.debuglighting;
-                    SetShaderValueV(shader, i1, &i2, ShaderUniformDataType.Int, 1);
+                    int debug = GetShaderLocation(shader, "debuglighting");
+                    int debugval = Program.debuglighting;
+                    SetShaderValueV(shader, debug, &debugval, ShaderUniformDataType.Int, 1);
                 }
                     
                 else
