@@ -146,7 +146,7 @@ namespace game3d
         }
 
         // the per-frame uniforms of a shader, by the locations it stored (-1 where it has none)
-        public static void setuniforms(Shader s, Camera3D camera, int view, int projection, int eye, int fog, int r, int g, int b, int a, int nightloc, int snow, int ao)
+        public static void setuniforms(Shader s, Camera3D camera, int view, int projection, int eye, int fog, int r, int g, int b, int a, int nightloc, int snowloc, int ao)
         {
             SetShaderValueMatrix(s, view, GetCameraMatrix(camera));
             SetShaderValueMatrix(s, projection, Rlgl.GetMatrixProjection());
@@ -157,7 +157,7 @@ namespace game3d
             SetShaderValue(s, b, GameUI.fogb, ShaderUniformDataType.Float);
             SetShaderValue(s, a, GameUI.foga, ShaderUniformDataType.Float);
             SetShaderValue(s, nightloc, Program.nighttime, ShaderUniformDataType.Float);
-            SetShaderValue(s, snow, GameUI.snowing, ShaderUniformDataType.Float);
+            SetShaderValue(s, snowloc, GameUI.snowing, ShaderUniformDataType.Float);
             SetShaderValue(s, ao, Program.ambientocclusion, ShaderUniformDataType.Int);
         }
 
