@@ -493,9 +493,9 @@ namespace game3d
 
 				//Set this element as the model's shader:
 				(*model.Materials).Shader = shader;
-				SetMaterialTexture((Material*)model.Materials, MaterialMapIndex.Albedo,
+				SetMaterialTexture(model.Materials, MaterialMapIndex.Albedo,
 					diffuse);
-				SetMaterialTexture((Material*)model.Materials, MaterialMapIndex.Specular,
+				SetMaterialTexture(model.Materials, MaterialMapIndex.Specular,
 					snow);
 
 				SetShaderValueTexture(shader, shadertex0, diffuse);
@@ -509,52 +509,52 @@ namespace game3d
 					{
 						//Set this element as the model's shader:
 						(*lod.Materials).Shader = shader;
-						SetMaterialTexture((Material*)lod.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(lod.Materials, MaterialMapIndex.Albedo,
 							diffuse);
-						SetMaterialTexture((Material*)lod.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(lod.Materials, MaterialMapIndex.Specular,
 							snow);
 
 						//Set this element as the model's shader:
 						(*lod_1.Materials).Shader = shader;
-						SetMaterialTexture((Material*)lod_1.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(lod_1.Materials, MaterialMapIndex.Albedo,
 							diffuse);
-						SetMaterialTexture((Material*)lod_1.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(lod_1.Materials, MaterialMapIndex.Specular,
 							snow);
 
 						//Set this element as the model's shader:
 						(*lod2.Materials).Shader = shader;
-						SetMaterialTexture((Material*)lod2.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(lod2.Materials, MaterialMapIndex.Albedo,
 							diffuse);
-						SetMaterialTexture((Material*)lod2.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(lod2.Materials, MaterialMapIndex.Specular,
 							snow);
 
 						//Set this element as the model's shader:
 						(*lod_2.Materials).Shader = shader;
-						SetMaterialTexture((Material*)lod_2.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(lod_2.Materials, MaterialMapIndex.Albedo,
 							diffuse);
-						SetMaterialTexture((Material*)lod_2.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(lod_2.Materials, MaterialMapIndex.Specular,
 							snow);
 
 						//Set this element as the model's shader:
 						(*lod3.Materials).Shader = shader;
-						SetMaterialTexture((Material*)lod3.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(lod3.Materials, MaterialMapIndex.Albedo,
 							diffuse);
-						SetMaterialTexture((Material*)lod3.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(lod3.Materials, MaterialMapIndex.Specular,
 							snow);
 
 						//Set this element as the model's shader:
 						(*lod_3.Materials).Shader = shader;
-						SetMaterialTexture((Material*)lod_3.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(lod_3.Materials, MaterialMapIndex.Albedo,
 							diffuse);
-						SetMaterialTexture((Material*)lod_3.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(lod_3.Materials, MaterialMapIndex.Specular,
 							snow);
 
 					}
 					//Set this element as the model's shader:
 					(*model2.Materials).Shader = shader;
-					SetMaterialTexture((Material*)model2.Materials, MaterialMapIndex.Albedo,
+					SetMaterialTexture(model2.Materials, MaterialMapIndex.Albedo,
 						diffuse2);
-					SetMaterialTexture((Material*)model2.Materials, MaterialMapIndex.Specular,
+					SetMaterialTexture(model2.Materials, MaterialMapIndex.Specular,
 						snow);
 
 					SetShaderValueTexture(shader, shadertex1, snow);
@@ -562,9 +562,9 @@ namespace game3d
 					{
 						//Set this element as the model's shader:
 						(*model3.Materials).Shader = shader;
-						SetMaterialTexture((Material*)model3.Materials, MaterialMapIndex.Albedo,
+						SetMaterialTexture(model3.Materials, MaterialMapIndex.Albedo,
 							diffuse3);
-						SetMaterialTexture((Material*)model3.Materials, MaterialMapIndex.Specular,
+						SetMaterialTexture(model3.Materials, MaterialMapIndex.Specular,
 							snow);
 
 						SetShaderValueTexture(shader, shadertex1, snow);
@@ -816,7 +816,7 @@ namespace game3d
 
 			//Set this element as the model's shader:
 			(*bush.Materials).Shader = bushshader;
-			SetMaterialTexture((Material*)bush.Materials, MaterialMapIndex.Albedo, bushdiffuse);
+			SetMaterialTexture(bush.Materials, MaterialMapIndex.Albedo, bushdiffuse);
 			SetShaderValueTexture(bushshader, bshadertex0, bushdiffuse);
 
 			for (int i = 0; i < maxgrasses; i++)

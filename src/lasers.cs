@@ -80,10 +80,10 @@ namespace game3d
             gviewMatrix = Raylib.GetShaderLocation(gshader, "viewMatrix");
 
             rmodel.Materials->Shader = rshader;
-            Raylib.SetMaterialTexture((Material*)rmodel.Materials, MaterialMapIndex.Albedo, rdiffuse);
+            Raylib.SetMaterialTexture(rmodel.Materials, MaterialMapIndex.Albedo, rdiffuse);
 
             gmodel.Materials->Shader = gshader;
-            Raylib.SetMaterialTexture((Material*)gmodel.Materials, MaterialMapIndex.Albedo, gdiffuse);
+            Raylib.SetMaterialTexture(gmodel.Materials, MaterialMapIndex.Albedo, gdiffuse);
 
             Raylib.SetShaderValueTexture(rshader, rshadertex0, rdiffuse);
             Raylib.SetShaderValueTexture(gshader, gshadertex0, gdiffuse);
