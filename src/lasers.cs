@@ -469,13 +469,13 @@ Audio.PlayUnitSound(17,17);
                     }
                     else // Draw beam
                     {
-                        Vector3 xxx = Raymath.Vector3Subtract(laserarray[i].direction, laserarray[i].position);
-                        float lengthx = Raymath.Vector3Length(xxx);
+                        Vector3 beamend = Raymath.Vector3Subtract(laserarray[i].direction, laserarray[i].position);
+                        float beamlength = Raymath.Vector3Length(beamend);
 
-                        lengthx *= ((int)ship.frame % 100) / 100.0f;
-                        xxx = Raymath.Vector3Add(Raymath.Vector3Scale(Raymath.Vector3Normalize(xxx),lengthx),laserarray[i].position);
+                        beamlength *= ((int)ship.frame % 100) / 100.0f;
+                        beamend = Raymath.Vector3Add(Raymath.Vector3Scale(Raymath.Vector3Normalize(beamend),beamlength),laserarray[i].position);
 
-                        Raylib.DrawCylinderEx(laserarray[i].position, xxx, 0.33f * scal, 0.066f * scal, 5, col);
+                        Raylib.DrawCylinderEx(laserarray[i].position, beamend, 0.33f * scal, 0.066f * scal, 5, col);
                     }
                 }
             }
