@@ -167,34 +167,34 @@ namespace game3d
 				return inarray;
 			}
 
-			int counter=0;
+			int needssorting=0;
 			for (int i=1;i<inarray.Length;i++)
 			{
 				if (inarray[i].camdist>inarray[i-1].camdist)
 				{
-					counter=1;
+					needssorting=1;
 					break;
 				}
 			}
 	
-			if (counter==0)
+			if (needssorting==0)
 			{
 				return inarray;
 			}
 	
-			int z=inarray.Length/2;
-			float valu=inarray[z].camdist;
+			int pivotindex=inarray.Length/2;
+			float pivotvalue=inarray[pivotindex].camdist;
 			int gtop=0;
 			int ltop=0;
 			for (int x=0;x<inarray.Length;x++)
 			{
-				if (x!=z)
+				if (x!=pivotindex)
 				{
-					if ((inarray[x].camdist>valu)&&(inarray[x].emitter_y>=0))
+					if ((inarray[x].camdist>pivotvalue)&&(inarray[x].emitter_y>=0))
 					{
 						gtop++;
 					}
-					if (((inarray[x].camdist<=valu)||(inarray[x].emitter_y<0))&&(x!=z))
+					if (((inarray[x].camdist<=pivotvalue)||(inarray[x].emitter_y<0))&&(x!=pivotindex))
 					{
 						ltop++;
 					}
@@ -209,9 +209,9 @@ namespace game3d
 			{
 				for (int x=0;x<inarray.Length;x++)
 				{
-					if (x!=z)
+					if (x!=pivotindex)
 					{
-						if ((inarray[x].camdist>valu)&&(inarray[x].emitter_y>=0))
+						if ((inarray[x].camdist>pivotvalue)&&(inarray[x].emitter_y>=0))
 						{
 							greater[g]=inarray[x];
 							g++;
@@ -226,9 +226,9 @@ namespace game3d
 				g=0;
 				for (int x=0;x<inarray.Length;x++)
 				{
-					if (x!=z)
+					if (x!=pivotindex)
 					{
-						if ((inarray[x].camdist<=valu)||(inarray[x].emitter_y<0))
+						if ((inarray[x].camdist<=pivotvalue)||(inarray[x].emitter_y<0))
 						{
 							less[g]=inarray[x];
 							g++;
@@ -249,7 +249,7 @@ namespace game3d
 				}
 				if (x==gtop)
 				{
-					returnarray[x]=inarray[z];
+					returnarray[x]=inarray[pivotindex];
 					g=0;
 				}
 				if (x>gtop)
