@@ -204,7 +204,6 @@ namespace game3d
 			smoke[] greater=new smoke[gtop];
 			smoke[] less=new smoke[ltop];
 			int g=0;
-			int l=0;
 			if (gtop>0)
 			{
 				for (int x=0;x<inarray.Length;x++)
