@@ -263,7 +263,7 @@ namespace game3d
 
 		public static void updatesmoke()
 		{ 
-			int counter=0;
+			int inuse=0;
 
 			//wind
 			if ((windangle==0)||(ship.random.Next(0,1000)<2))
@@ -276,13 +276,13 @@ namespace game3d
 			{
 				int createsmoke=0;
 
-				counter=0;
+				inuse=0;
 				if (smokes[i].emitter_y>=0)
 				{//SECTIONA START
 
 					smokes[i].emitter_life-=ship.delta; 
 					smokes[i].camdist=Raymath.Vector3Distance(explosion.campos,smokes[i].position);
-					counter=1;
+					inuse=1;
 					
 					if (smokes[i].emitter_life<=0)
 					{
@@ -351,7 +351,7 @@ namespace game3d
 			
 					if (smokes[i].lifetime[j]>0)
 					{
-						counter=1;
+						inuse=1;
 						smokes[i].lifetime[j]-=ship.delta;
 						if (smokes[i].dirt[j]!=0)
 						{
@@ -381,7 +381,7 @@ namespace game3d
 					{
 						if (createsmoke==1)//we have a smoke slot
 						{
-							counter=1;
+							inuse=1;
 							smokes[i].lifetime[j]=180f;
 							smokes[i].x[j]=smokes[i].emitter_x;
 							smokes[i].y[j]=smokes[i].emitter_y;
@@ -438,7 +438,7 @@ namespace game3d
 						smokes[i].ay[oldptr]=i_ay;
 					}
 				}
-				if (counter==0)
+				if (inuse==0)
 				{
 					nextfreesmoke=i;
 				}
