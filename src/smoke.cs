@@ -235,7 +235,7 @@ namespace game3d
 					}
 				}//x+
 				less=QuickSort(less);		
-			}//gtop
+			}//less
 			
 			smoke[] returnarray=new smoke[inarray.Length];
 			g=0;
