@@ -115,7 +115,7 @@ public static void createscorchmark(float x,float z,float scale)
 {
 if (Grass.incover(x,z)!=0)
 {
-return;//no scorch under bridges
+return;//no scorch in cover
 }
 
 
