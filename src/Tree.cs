@@ -148,16 +148,16 @@ namespace game3d
         public static Tree[] QuickSort(Tree[] inarray)
         {
             if (inarray.Length <= 1) return inarray;
-            int issorted = 0;
+            int needssorting = 0;
             for (int i = 1; i < inarray.Length; i++)
             {
                 if (inarray[i].camdist > inarray[i - 1].camdist)
                 {
-                    issorted = 1;
+                    needssorting = 1;
                     break;
                 }
             }
-            if (issorted == 0) return inarray;
+            if (needssorting == 0) return inarray;
             int pivotindex = inarray.Length / 2;
             float pivotvalue = inarray[pivotindex].camdist;
 
