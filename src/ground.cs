@@ -50,9 +50,9 @@ namespace game3d
 
             skyshader = LoadShader("media/shaders/skyvshader.vs", "media/shaders/skyfshader.fs");
 
-            int i3 = GetShaderLocation(skyshader, "debuglighting");
-            int i4 = Program.debuglighting;
-            SetShaderValueV(skyshader, i3, &i4, ShaderUniformDataType.Int, 1);
+            int skydebug = GetShaderLocation(skyshader, "debuglighting");
+            int skydebugval = Program.debuglighting;
+            SetShaderValueV(skyshader, skydebug, &skydebugval, ShaderUniformDataType.Int, 1);
             UnloadHelper.AddShader(skyshader);
             skymodelMatrix = GetShaderLocation(skyshader, "modelMatrix");
             skyprojectionMatrix = GetShaderLocation(skyshader, "projectionMatrix");
@@ -74,9 +74,9 @@ namespace game3d
                 {
                     shader = LoadShader("media/shaders/basicvertexshadersnowing.vs",
                         "media/shaders/diffusepixelshader_withambientoption_withnoise2a.fs"); 
-                    int i1 = GetShaderLocation(shader, "debuglighting");
-                    int i2 = Program.debuglighting;
-                    SetShaderValueV(shader, i1, &i2, ShaderUniformDataType.Int, 1);
+                    int debug = GetShaderLocation(shader, "debuglighting");
+                    int debugval = Program.debuglighting;
+                    SetShaderValueV(shader, debug, &debugval, ShaderUniformDataType.Int, 1);
                 }
                     
                 else
@@ -146,7 +146,7 @@ namespace game3d
         }
 
         // the per-frame uniforms of a shader, by the locations it stored (-1 where it has none)
-        public static void setuniforms(Shader s, Camera3D camera, int view, int projection, int eye, int fog, int r, int g, int b, int a, int nightloc, int snow, int ao)
+        public static void setuniforms(Shader s, Camera3D camera, int view, int projection, int eye, int fog, int r, int g, int b, int a, int nightloc, int snowloc, int ao)
         {
             SetShaderValueMatrix(s, view, GetCameraMatrix(camera));
             SetShaderValueMatrix(s, projection, Rlgl.GetMatrixProjection());
@@ -157,7 +157,7 @@ namespace game3d
             SetShaderValue(s, b, GameUI.fogb, ShaderUniformDataType.Float);
             SetShaderValue(s, a, GameUI.foga, ShaderUniformDataType.Float);
             SetShaderValue(s, nightloc, Program.nighttime, ShaderUniformDataType.Float);
-            SetShaderValue(s, snow, GameUI.snowing, ShaderUniformDataType.Float);
+            SetShaderValue(s, snowloc, GameUI.snowing, ShaderUniformDataType.Float);
             SetShaderValue(s, ao, Program.ambientocclusion, ShaderUniformDataType.Int);
         }
 

@@ -167,34 +167,34 @@ namespace game3d
 				return inarray;
 			}
 
-			int counter=0;
+			int needssorting=0;
 			for (int i=1;i<inarray.Length;i++)
 			{
 				if (inarray[i].camdist>inarray[i-1].camdist)
 				{
-					counter=1;
+					needssorting=1;
 					break;
 				}
 			}
 	
-			if (counter==0)
+			if (needssorting==0)
 			{
 				return inarray;
 			}
 	
-			int z=inarray.Length/2;
-			float valu=inarray[z].camdist;
+			int pivotindex=inarray.Length/2;
+			float pivotvalue=inarray[pivotindex].camdist;
 			int gtop=0;
 			int ltop=0;
 			for (int x=0;x<inarray.Length;x++)
 			{
-				if (x!=z)
+				if (x!=pivotindex)
 				{
-					if ((inarray[x].camdist>valu)&&(inarray[x].emitter_y>=0))
+					if ((inarray[x].camdist>pivotvalue)&&(inarray[x].emitter_y>=0))
 					{
 						gtop++;
 					}
-					if (((inarray[x].camdist<=valu)||(inarray[x].emitter_y<0))&&(x!=z))
+					if (((inarray[x].camdist<=pivotvalue)||(inarray[x].emitter_y<0))&&(x!=pivotindex))
 					{
 						ltop++;
 					}
@@ -204,14 +204,13 @@ namespace game3d
 			smoke[] greater=new smoke[gtop];
 			smoke[] less=new smoke[ltop];
 			int g=0;
-			int l=0;
 			if (gtop>0)
 			{
 				for (int x=0;x<inarray.Length;x++)
 				{
-					if (x!=z)
+					if (x!=pivotindex)
 					{
-						if ((inarray[x].camdist>valu)&&(inarray[x].emitter_y>=0))
+						if ((inarray[x].camdist>pivotvalue)&&(inarray[x].emitter_y>=0))
 						{
 							greater[g]=inarray[x];
 							g++;
@@ -226,9 +225,9 @@ namespace game3d
 				g=0;
 				for (int x=0;x<inarray.Length;x++)
 				{
-					if (x!=z)
+					if (x!=pivotindex)
 					{
-						if ((inarray[x].camdist<=valu)||(inarray[x].emitter_y<0))
+						if ((inarray[x].camdist<=pivotvalue)||(inarray[x].emitter_y<0))
 						{
 							less[g]=inarray[x];
 							g++;
@@ -236,7 +235,7 @@ namespace game3d
 					}
 				}//x+
 				less=QuickSort(less);		
-			}//gtop
+			}//less
 			
 			smoke[] returnarray=new smoke[inarray.Length];
 			g=0;
@@ -249,7 +248,7 @@ namespace game3d
 				}
 				if (x==gtop)
 				{
-					returnarray[x]=inarray[z];
+					returnarray[x]=inarray[pivotindex];
 					g=0;
 				}
 				if (x>gtop)
@@ -264,7 +263,7 @@ namespace game3d
 
 		public static void updatesmoke()
 		{ 
-			int counter=0;
+			int inuse=0;
 
 			//wind
 			if ((windangle==0)||(ship.random.Next(0,1000)<2))
@@ -277,13 +276,13 @@ namespace game3d
 			{
 				int createsmoke=0;
 
-				counter=0;
+				inuse=0;
 				if (smokes[i].emitter_y>=0)
 				{//SECTIONA START
 
 					smokes[i].emitter_life-=ship.delta; 
 					smokes[i].camdist=Raymath.Vector3Distance(explosion.campos,smokes[i].position);
-					counter=1;
+					inuse=1;
 					
 					if (smokes[i].emitter_life<=0)
 					{
@@ -352,7 +351,7 @@ namespace game3d
 			
 					if (smokes[i].lifetime[j]>0)
 					{
-						counter=1;
+						inuse=1;
 						smokes[i].lifetime[j]-=ship.delta;
 						if (smokes[i].dirt[j]!=0)
 						{
@@ -382,7 +381,7 @@ namespace game3d
 					{
 						if (createsmoke==1)//we have a smoke slot
 						{
-							counter=1;
+							inuse=1;
 							smokes[i].lifetime[j]=180f;
 							smokes[i].x[j]=smokes[i].emitter_x;
 							smokes[i].y[j]=smokes[i].emitter_y;
@@ -439,7 +438,7 @@ namespace game3d
 						smokes[i].ay[oldptr]=i_ay;
 					}
 				}
-				if (counter==0)
+				if (inuse==0)
 				{
 					nextfreesmoke=i;
 				}
