@@ -21,7 +21,7 @@ namespace game3d
             if (Program.potato != 0) return;
             for (int i = 0; i < maxbodies; i++)
             {
-                if (deadbodies[i].unittype == 5)//submarine i.e. floating body
+                if (deadbodies[i].unittype == 5)//walker
                 {
                     if (ship.random.Next(0, 2000) < 2)
                         smoke.createsmokeemitter(deadbodies[i].x + ship.random.Next(-20, 20), deadbodies[i].z + ship.random.Next(-20, 20));
@@ -77,9 +77,9 @@ namespace game3d
             switch (u)
             {
                 case 1: animframe = 259; break;//trooper
-                case 11: animframe = 2235; break;//civilian
+                case 11: animframe = 2235; break;//assault
                 case 21: animframe = 259; break;//shielded
-                case 5: animframe = 840; break;//boat
+                case 5: animframe = 840; break;//walker
             }
             for (int i = 0; i < Unit.maxunits; i++)
             {
