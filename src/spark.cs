@@ -163,12 +163,12 @@ namespace game3d
                 }
                 else
                 {
-                    int allexpired = 0;
+                    int anyalive = 0;
                     for (int i = 0; i < sparks[n].maxpi; i++)
                     {
                         if (sparks[n].lifetime[i] > 0)
                         {
-                            allexpired = 1;
+                            anyalive = 1;
                             sparks[n].lifetime[i] -= ship.delta;
                             sparks[n].x[i] += sparks[n].vx[i] * ship.delta;
                             sparks[n].y[i] += sparks[n].vy[i] * ship.delta;
@@ -179,7 +179,7 @@ namespace game3d
                             changed = 1;
                         }
                     }
-                    if (allexpired == 0)
+                    if (anyalive == 0)
                     {
                         nextfreespark = n;
                     }
