@@ -235,8 +235,7 @@ namespace game3d
         {
             if (Program.autooptimise > 2)
             {
-                int s = ship.random.Next(0, Program.targetfps);
-                if (s > Program.fps) return;
+                if (ship.random.Next(0, Program.targetfps) > Program.fps) return;
             }
 
             for (int m = 0; m < 6 - Program.autooptimise; m++)
