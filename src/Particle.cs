@@ -603,9 +603,9 @@ namespace game3d
                                 float y= emitters[i].y + emitters[i].py * (float)Unit.random.Next(-1000, 1000) / 1000.0f;
                                 float z= emitters[i].z + emitters[i].pz * (float)Unit.random.Next(-1000, 1000) / 1000.0f;
 
-                                float zrot = (float)(Unit.random.Next(0,628) /100.0f);
+                                float zrot = Unit.random.Next(0,628) /100.0f;
                                 float rr = (float)Unit.random.NextDouble();
-                                float yrot = (float)(Unit.random.Next(0,628) /100.0f) ;
+                                float yrot = Unit.random.Next(0,628) /100.0f ;
 
                                 if (emitters[i].radiusxz != 0)
                                 {
