@@ -1127,9 +1127,9 @@ return (bz2);
                  }
                     if (uc>0)
                     {
-	                if (uc>12)
+	                if (uc>Unit.MAXSELECT)
 	                {
-		                uc=12;
+		                uc=Unit.MAXSELECT;
 	                }
                      
                      selectedunits=new int[uc];
