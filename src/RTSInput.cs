@@ -291,7 +291,7 @@ public class RTSInput
                             if (Unit.unitarray[selectedindex].hp>0.0f&&Unit.unitarray[selectedindex].race==1&&Unit.unitarray[selectedindex].shiptype!=3)
                             {
                         Unit.unitarray[selectedindex].targetj=id;
-                        GameUI.SetMouseTargetType(2);
+                        GameUI.SetMouseTargetType(GameUI.TARGETFIRE);
                     GameUI.SetMouseTargetXZ(-1000,id);
                     
     
@@ -452,7 +452,7 @@ public class RTSInput
                }
             }
 			
-			GameUI.SetMouseTargetType(1);
+			GameUI.SetMouseTargetType(GameUI.TARGETMOVE);
 			GameUI.SetMouseTargetXZ(tmx,tmz);
 
             //Audio Playing
