@@ -1156,31 +1156,31 @@ namespace game3d
                             portraittime = 120;
                             switch (i)
                              {
-                                case 5:
+                                case upgrade_basic_training:
                                     portraitmsg = "More Survivable Infantry";
                                     break;
-                                case 3:
+                                case upgrade_better_ammo:
                                     portraitmsg = "Increased Infantry Damage";
                                     break;
-                                case 2:
+                                case upgrade_bigger_ammo_belt:
                                     portraitmsg = "More Ammo For Infantry";
                                     break;
-                                case 8:
+                                case upgrade_build_rate:
                                     portraitmsg = "Upgrade Production Rate";
                                     break;
-                                case 1:
+                                case upgrade_eng_range:
                                     portraitmsg = @"Upgrade Engineer Repair Range";
                                     break;
-                                case 4:
+                                case upgrade_firing_range:
                                     portraitmsg = "Upgrade Unit Firing Range";
                                     break;
-                                case 6:
+                                case upgrade_improved_armour:
                                     portraitmsg = "Upgrade Infantry Armour";
                                     break;
-                                case 7:
+                                case upgrade_tank_armour:
                                     portraitmsg = "Upgrade Tank Armour";
                                     break;
-                                case 0:
+                                case upgrade_medic_range:
                                     portraitmsg = "Upgrade Medic Healing Range";
                                     break;                                
                             }
@@ -1245,31 +1245,31 @@ namespace game3d
                 upgradename[i] = "";
                 switch (i)
                 {
-                    case 5:
+                    case upgrade_basic_training:
                         upgradename[i] = (Translation.translate("Training")+" ");
                         break;
-                    case 3:
+                    case upgrade_better_ammo:
                         upgradename[i] = (Translation.translate("Damage") + " ");
                         break;
-                    case 2:
+                    case upgrade_bigger_ammo_belt:
                         upgradename[i] = (Translation.translate("Ammo") + " ");
                         break;
-                    case 4:
+                    case upgrade_firing_range:
                         upgradename[i] = (Translation.translate("Range") + " ");
                         break;
-                    case 6:
+                    case upgrade_improved_armour:
                         upgradename[i] = (Translation.translate("Armour") + " ");
                         break;
-                    case 1:
+                    case upgrade_eng_range:
                         upgradename[i] = (Translation.translate("Engineer") + " ");
                         break;
-                    case 0:
+                    case upgrade_medic_range:
                         upgradename[i] = (Translation.translate("Medic") + " ");
                         break;
-                    case 8:
+                    case upgrade_build_rate:
                         upgradename[i] = (Translation.translate("Build Rate") + " ");
                         break;
-                    case 7:
+                    case upgrade_tank_armour:
                         upgradename[i] = (Translation.translate("Tank Armor") + " ");
                         break;
                 }
