@@ -306,7 +306,7 @@ namespace game3d
         {
             for (int i = 0; i < Building.maxbuildings; i++)
             {
-                if (Building.buildingarray[i].category == 1)
+                if (Building.buildingarray[i].category == Building.SPACECOMMS)
                 {
                     var hpp = (Building.buildingarray[i].hp / Building.buildingarray[i].basehp);
                     var a = 255 - (int)(255 * hpp);
@@ -416,7 +416,7 @@ namespace game3d
                 return;
             }
             doproduction();
-            if (Building.IsCategoryAlive(8) == 0)
+            if (Building.IsCategoryAlive(Building.SCIENCEFACILITY) == 0)
             {
                 return;
             }
@@ -1117,7 +1117,7 @@ namespace game3d
         public static void handleupgrade(System.Numerics.Vector2 mouseposa)
         {
             NoMoveCam = 0;
-            if (Building.IsCategoryAlive(8, 1) == 0)
+            if (Building.IsCategoryAlive(Building.SCIENCEFACILITY, 1) == 0)
             {
                 return;
             }
@@ -2648,7 +2648,7 @@ namespace game3d
                         {
                             if (Building.buildingarray[j].hp > 0)
                             {
-                                if (Building.buildingarray[j].category == 4)
+                                if (Building.buildingarray[j].category == Building.BARRACKS)
                                 {
                                     Unit.unitarray[i].x = Building.buildingarray[j].x + 10;
                                     Unit.unitarray[i].z = Building.buildingarray[j].z + 10;
@@ -2663,13 +2663,13 @@ namespace game3d
                         {
                             if (Building.buildingarray[j].hp > 0)
                             {
-                                if (Building.buildingarray[j].category == 2 && unittype == 2)
+                                if (Building.buildingarray[j].category == Building.HEAVYVEHICLES && unittype == 2)
                                 {
                                     Unit.unitarray[i].x = Building.buildingarray[j].x + 10;
                                     Unit.unitarray[i].z = Building.buildingarray[j].z + 10;
                                     break;
                                 }
-                                if (Building.buildingarray[j].category == 7 && unittype == 5)
+                                if (Building.buildingarray[j].category == Building.ENGINEERING && unittype == 5)
                                 {
                                     Unit.unitarray[i].x = Building.buildingarray[j].x + 10;
                                     Unit.unitarray[i].z = Building.buildingarray[j].z + 10;
