@@ -298,9 +298,9 @@ namespace game3d
             txt = Translation.translate(txt);
             if (Program.textbk == 1)
             {
-                Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x + 1, y + 1), (float)fontsize, fontsize / 8, new Color(0, 0, 0, (int)c.A));
+                Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x + 1, y + 1), fontsize, fontsize / 8, new Color(0, 0, 0, (int)c.A));
             }
-            Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x, y), (float)fontsize, fontsize / 8, c);
+            Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x, y), fontsize, fontsize / 8, c);
         }
         public static void CommsDamage()
         {
@@ -3127,12 +3127,12 @@ namespace game3d
                             DrawText(unittype, xx + 15, yy + 15, smallfont, txc);
                             if (designation != "")
                             {
-                                DrawText(designation, xx + 15, (int)(yy + smallfont + 15+5), smallfont, txc);
+                                DrawText(designation, xx + 15, yy + smallfont + 15+5, smallfont, txc);
                             }
-                            DrawText(fulltext, xx + 15, (int)(yy + (smallfont * 2) + 15+10), smallfont, txc);
+                            DrawText(fulltext, xx + 15, yy + (smallfont * 2) + 15+10, smallfont, txc);
                             if (Unit.unitarray[g].level > 0)
                             {
-                                DrawText(level, xx + 15, (int)(yy + (smallfont * 3) + 30), smallfont, txc);
+                                DrawText(level, xx + 15, yy + (smallfont * 3) + 30, smallfont, txc);
                             }
                         }
 
@@ -3437,13 +3437,13 @@ namespace game3d
 
         public static int RescaleX(float x)
         {
-            int y = (int)((float)x * (float)Program.resx / 1920);
+            int y = (int)(x * (float)Program.resx / 1920);
             return y;
         }
 
         public static int RescaleY(float x)
         {
-            int y = (int)((float)x * (float)Program.resy / 1080);
+            int y = (int)(x * (float)Program.resy / 1080);
             return y;
         }
     }
