@@ -2027,8 +2027,7 @@ namespace game3d
 
                     if (msg != "" && msgtime > 0)
                     {
-                        string con = msg;
-                        DrawText(con, RescaleX(40), RescaleY(90), largefont, new Color(192, 192, 192, (int)a));
+                        DrawText(msg, RescaleX(40), RescaleY(90), largefont, new Color(192, 192, 192, (int)a));
                         overlay2alpha = 255;
                     }
 
