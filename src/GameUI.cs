@@ -3362,12 +3362,12 @@ namespace game3d
                     resetsnowing = ship.random.Next(0, 2);
                     groundfog = ship.random.Next(0, 2);
                 }
-                var rfreebuild = ship.random.Next(-5, Program.reducefoliage + 5);
-                if (rfreebuild < Program.reducefoliage)
+                var rreducefoliage = ship.random.Next(-5, Program.reducefoliage + 5);
+                if (rreducefoliage < Program.reducefoliage)
                 {
-                    rfreebuild = Program.reducefoliage;
+                    rreducefoliage = Program.reducefoliage;
                 }
-                reducefoliage = rfreebuild;
+                reducefoliage = rreducefoliage;
                 var foggy = ship.random.Next(0, 4);
                 switch (foggy)
                 {
