@@ -520,8 +520,8 @@ float y2=0;
 			y2=-700;
 			while (y2<700)
 			{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx=x2;
@@ -545,8 +545,8 @@ float y2=0;
 		
 		for (j=y2-60;j<y2+60;j+=3)
 		{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx2=k;
@@ -577,8 +577,8 @@ float y2=0;
 			y2=-700;
 			while (y2<700)
 			{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx=x2;
@@ -602,8 +602,8 @@ float y2=0;
 		
 		for (j=y2-60;j<y2+60;j+=3)
 		{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx2=k;
