@@ -31,7 +31,6 @@ public class RTSInput
         int id=-1;
         float bestdistance=1000; 
         var p1=new Vector2(Raylib.GetMouseX(), Raylib.GetMouseY());
-        //select enemy units
             for (int i2 = 0; i2 < Unit.maxunits; i2++)
             {
                 if (Unit.unitarray[i2].hp>0.0f&&Unit.unitarray[i2].race==1&&Unit.unitarray[i2].shiptype!=3)
