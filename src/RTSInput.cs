@@ -467,30 +467,30 @@ public class RTSInput
                    switch (Unit.unitarray[selectedindex].soldiertype)
                    {
                        case 0:
-                          Audio.PlayUnitSound(1,2);
+                          Audio.PlayUnitSound(Audio.INF,Audio.MOV);
                        break;
                        case 1:
-                          Audio.PlayUnitSound(2,2);
+                          Audio.PlayUnitSound(Audio.MED,Audio.MOV);
                        break;
                        case 2:
-                          Audio.PlayUnitSound(3,2);
+                          Audio.PlayUnitSound(Audio.ENG,Audio.MOV);
                        break;
                        case 3:
-                          Audio.PlayUnitSound(4,2);
+                          Audio.PlayUnitSound(Audio.SGT,Audio.MOV);
                        break;
                        case 4:
-                          Audio.PlayUnitSound(5,2);
+                          Audio.PlayUnitSound(Audio.HVY,Audio.MOV);
                        break;
                    }
                    break;
 				   case 2:
-                   Audio.PlayUnitSound(6,2);
+                   Audio.PlayUnitSound(Audio.TNK,Audio.MOV);
 				   break;
 				   case 4:
-                   Audio.PlayUnitSound(6,2);
+                   Audio.PlayUnitSound(Audio.TNK,Audio.MOV);
 				   break;
 				   case 5:
-                   Audio.PlayUnitSound(7,2);
+                   Audio.PlayUnitSound(Audio.WLK,Audio.MOV);
 				   break;
                }
 					Audio.distance_multiplier=1;
@@ -958,13 +958,13 @@ return (bz2);
 					        if (Unit.unitarray[id].shiptype==11)
 					        {
 						        Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[id].x,Unit.unitarray[id].y,Unit.unitarray[id].z);
-						        Audio.PlayUnitSound(4,1);
+						        Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						        Audio.distance_multiplier=1;
 					        }
 					        if (Unit.unitarray[id].shiptype==21)
 					        {
 						        Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[id].x,Unit.unitarray[id].y,Unit.unitarray[id].z);
-						        Audio.PlayUnitSound(5,1);
+						        Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						        Audio.distance_multiplier=1;
 					        }
 						       
@@ -975,35 +975,35 @@ return (bz2);
 					        switch (Unit.unitarray[id].soldiertype)
 					        {
 						        case 0:
-						        Audio.PlayUnitSound(1,1);
+						        Audio.PlayUnitSound(Audio.INF,Audio.SEL);
 						        break;
 						        case 1:
-						        Audio.PlayUnitSound(2,1);
+						        Audio.PlayUnitSound(Audio.MED,Audio.SEL);
 						        break;
 						        case 2:
-						        Audio.PlayUnitSound(3,1);
+						        Audio.PlayUnitSound(Audio.ENG,Audio.SEL);
 						        break;
 						        case 3:
-						        Audio.PlayUnitSound(4,1);
+						        Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						        break;
 						        case 4:
-						        Audio.PlayUnitSound(5,1);
+						        Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						        break;
 					        }
 					        Audio.distance_multiplier=1;
 				        }
 				        break;
 				        case 2:
-				        Audio.PlayUnitSound(6,1);
+				        Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
 				        break;
                         case 4:
-                        Audio.PlayUnitSound(6,1);
+                        Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
                         break;
 				        case 5:
-				        Audio.PlayUnitSound(7,1);
+				        Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 				        break;
 				        case 12:
-				        Audio.PlayUnitSound(7,1);
+				        Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 				        break;
 				        case 3:
 				        break;
@@ -1162,11 +1162,11 @@ return (bz2);
 				                {
 					                if (Unit.unitarray[i].shiptype==11)
 					                {
-						                Audio.PlayUnitSound(4,1);
+						                Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 					                }
 					                else
 					                {
-						                Audio.PlayUnitSound(5,1);
+						                Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 					                }
                                }
                                else
@@ -1174,32 +1174,32 @@ return (bz2);
 					               switch (Unit.unitarray[i].soldiertype)
 					               {
 						               case 0:
-						               Audio.PlayUnitSound(1,1);
+						               Audio.PlayUnitSound(Audio.INF,Audio.SEL);
 						               break;
 						               case 1:
-						               Audio.PlayUnitSound(2,1);
+						               Audio.PlayUnitSound(Audio.MED,Audio.SEL);
 						               break;
 						               case 2:
-						               Audio.PlayUnitSound(3,1);
+						               Audio.PlayUnitSound(Audio.ENG,Audio.SEL);
 						               break;
 						               case 3:
-						               Audio.PlayUnitSound(4,1);
+						               Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						               break;
 						               case 4:
-						               Audio.PlayUnitSound(5,1);
+						               Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						               break;
 					               }
 
                                   }
 					                break;
 					                case 2:
-					                Audio.PlayUnitSound(6,1);
+					                Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
 					                break;
                                     case 4:
-                                    Audio.PlayUnitSound(6,1);
+                                    Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
                                     break;
 					                case 5:
-					                Audio.PlayUnitSound(7,1);
+					                Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 					                break;
 					                }
 					                Audio.distance_multiplier=1;
