@@ -430,7 +430,7 @@ namespace game3d
                     upgradelevel[upgradeselected]++;
                     if (oldlevel == 4)
                     {
-                        Audio.VoiceNotify(3);
+                        Audio.VoiceNotify(Audio.ALERT_RESEARCHCOMPLETE);
                     }
                 }
                 if (upgradelevel[upgradeselected] > 4)
@@ -2711,12 +2711,12 @@ namespace game3d
                         {
                             if (ship.random.Next(0, 100) < 50)
                             {
-                                Audio.VoiceNotify(1);
+                                Audio.VoiceNotify(Audio.ALERT_UNITREADY);
                             }
                             else
                             {
                                 Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[i].x, Unit.unitarray[i].y, Unit.unitarray[i].z);
-                                Audio.PlayUnitSound(14, 14);
+                                Audio.PlayUnitSound(Audio.INFREADY, Audio.INFREADY);
                                 Audio.distance_multiplier = 1;
                             }
 
@@ -2725,18 +2725,18 @@ namespace game3d
                         {
                             if (ship.random.Next(0, 100) < 50)
                             {
-                                Audio.VoiceNotify(2);
+                                Audio.VoiceNotify(Audio.ALERT_VEHICLEREADY);
                             }
                             else
                             {
                                 Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[i].x, Unit.unitarray[i].y, Unit.unitarray[i].z);
                                 if (Unit.unitarray[i].shiptype == 2)
                                 {
-                                    Audio.PlayUnitSound(16, 16);
+                                    Audio.PlayUnitSound(Audio.TNKREADY, Audio.TNKREADY);
                                 }
                                 if (Unit.unitarray[i].shiptype == 5)
                                 {
-                                    Audio.PlayUnitSound(15, 15);
+                                    Audio.PlayUnitSound(Audio.WLKREADY, Audio.WLKREADY);
                                 }
                                 Audio.distance_multiplier = 1;
                             }
@@ -3241,7 +3241,7 @@ namespace game3d
                             {
                                 flyby.airstrike[j] = 1;
                                 ship.shiparray[i].hp = 0;
-                                Audio.VoiceNotify(11);
+                                Audio.VoiceNotify(Audio.ALERT_AIRSTRIKE);
                                 return;
                             }
                         }
@@ -3255,7 +3255,7 @@ namespace game3d
                             {
                                 flyby.airstrike[j] = 1;
                                 ship.shiparray[i].hp = 0;
-                                Audio.VoiceNotify(11);
+                                Audio.VoiceNotify(Audio.ALERT_AIRSTRIKE);
                                 return;
                             }
                         }
