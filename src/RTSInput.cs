@@ -31,7 +31,6 @@ public class RTSInput
         int id=-1;
         float bestdistance=1000; 
         var p1=new Vector2(Raylib.GetMouseX(), Raylib.GetMouseY());
-        //select enemy units
             for (int i2 = 0; i2 < Unit.maxunits; i2++)
             {
                 if (Unit.unitarray[i2].hp>0.0f&&Unit.unitarray[i2].race==1&&Unit.unitarray[i2].shiptype!=3)
@@ -291,7 +290,7 @@ public class RTSInput
                             if (Unit.unitarray[selectedindex].hp>0.0f&&Unit.unitarray[selectedindex].race==1&&Unit.unitarray[selectedindex].shiptype!=3)
                             {
                         Unit.unitarray[selectedindex].targetj=id;
-                        GameUI.SetMouseTargetType(2);
+                        GameUI.SetMouseTargetType(GameUI.TARGETFIRE);
                     GameUI.SetMouseTargetXZ(-1000,id);
                     
     
@@ -452,7 +451,7 @@ public class RTSInput
                }
             }
 			
-			GameUI.SetMouseTargetType(1);
+			GameUI.SetMouseTargetType(GameUI.TARGETMOVE);
 			GameUI.SetMouseTargetXZ(tmx,tmz);
 
             //Audio Playing
@@ -468,30 +467,30 @@ public class RTSInput
                    switch (Unit.unitarray[selectedindex].soldiertype)
                    {
                        case 0:
-                          Audio.PlayUnitSound(1,2);
+                          Audio.PlayUnitSound(Audio.INF,Audio.MOV);
                        break;
                        case 1:
-                          Audio.PlayUnitSound(2,2);
+                          Audio.PlayUnitSound(Audio.MED,Audio.MOV);
                        break;
                        case 2:
-                          Audio.PlayUnitSound(3,2);
+                          Audio.PlayUnitSound(Audio.ENG,Audio.MOV);
                        break;
                        case 3:
-                          Audio.PlayUnitSound(4,2);
+                          Audio.PlayUnitSound(Audio.SGT,Audio.MOV);
                        break;
                        case 4:
-                          Audio.PlayUnitSound(5,2);
+                          Audio.PlayUnitSound(Audio.HVY,Audio.MOV);
                        break;
                    }
                    break;
 				   case 2:
-                   Audio.PlayUnitSound(6,2);
+                   Audio.PlayUnitSound(Audio.TNK,Audio.MOV);
 				   break;
 				   case 4:
-                   Audio.PlayUnitSound(6,2);
+                   Audio.PlayUnitSound(Audio.TNK,Audio.MOV);
 				   break;
 				   case 5:
-                   Audio.PlayUnitSound(7,2);
+                   Audio.PlayUnitSound(Audio.WLK,Audio.MOV);
 				   break;
                }
 					Audio.distance_multiplier=1;
@@ -520,8 +519,8 @@ float y2=0;
 			y2=-700;
 			while (y2<700)
 			{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx=x2;
@@ -545,8 +544,8 @@ float y2=0;
 		
 		for (j=y2-60;j<y2+60;j+=3)
 		{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx2=k;
@@ -577,8 +576,8 @@ float y2=0;
 			y2=-700;
 			while (y2<700)
 			{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(x2,0,y2), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx=x2;
@@ -602,8 +601,8 @@ float y2=0;
 		
 		for (j=y2-60;j<y2+60;j+=3)
 		{
-				Vector2 state=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
-             float distance=Raymath.Vector2Distance(screenPos,state);
+				Vector2 projected=Raylib.GetWorldToScreen(new Vector3(k,0,j), camera);
+             float distance=Raymath.Vector2Distance(screenPos,projected);
              if (distance<nearestdistance)
              {
                   bx2=k;
@@ -959,13 +958,13 @@ return (bz2);
 					        if (Unit.unitarray[id].shiptype==11)
 					        {
 						        Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[id].x,Unit.unitarray[id].y,Unit.unitarray[id].z);
-						        Audio.PlayUnitSound(4,1);
+						        Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						        Audio.distance_multiplier=1;
 					        }
 					        if (Unit.unitarray[id].shiptype==21)
 					        {
 						        Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[id].x,Unit.unitarray[id].y,Unit.unitarray[id].z);
-						        Audio.PlayUnitSound(5,1);
+						        Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						        Audio.distance_multiplier=1;
 					        }
 						       
@@ -976,35 +975,35 @@ return (bz2);
 					        switch (Unit.unitarray[id].soldiertype)
 					        {
 						        case 0:
-						        Audio.PlayUnitSound(1,1);
+						        Audio.PlayUnitSound(Audio.INF,Audio.SEL);
 						        break;
 						        case 1:
-						        Audio.PlayUnitSound(2,1);
+						        Audio.PlayUnitSound(Audio.MED,Audio.SEL);
 						        break;
 						        case 2:
-						        Audio.PlayUnitSound(3,1);
+						        Audio.PlayUnitSound(Audio.ENG,Audio.SEL);
 						        break;
 						        case 3:
-						        Audio.PlayUnitSound(4,1);
+						        Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						        break;
 						        case 4:
-						        Audio.PlayUnitSound(5,1);
+						        Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						        break;
 					        }
 					        Audio.distance_multiplier=1;
 				        }
 				        break;
 				        case 2:
-				        Audio.PlayUnitSound(6,1);
+				        Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
 				        break;
                         case 4:
-                        Audio.PlayUnitSound(6,1);
+                        Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
                         break;
 				        case 5:
-				        Audio.PlayUnitSound(7,1);
+				        Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 				        break;
 				        case 12:
-				        Audio.PlayUnitSound(7,1);
+				        Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 				        break;
 				        case 3:
 				        break;
@@ -1127,9 +1126,9 @@ return (bz2);
                  }
                     if (uc>0)
                     {
-	                if (uc>12)
+	                if (uc>Unit.MAXSELECT)
 	                {
-		                uc=12;
+		                uc=Unit.MAXSELECT;
 	                }
                      
                      selectedunits=new int[uc];
@@ -1163,11 +1162,11 @@ return (bz2);
 				                {
 					                if (Unit.unitarray[i].shiptype==11)
 					                {
-						                Audio.PlayUnitSound(4,1);
+						                Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 					                }
 					                else
 					                {
-						                Audio.PlayUnitSound(5,1);
+						                Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 					                }
                                }
                                else
@@ -1175,32 +1174,32 @@ return (bz2);
 					               switch (Unit.unitarray[i].soldiertype)
 					               {
 						               case 0:
-						               Audio.PlayUnitSound(1,1);
+						               Audio.PlayUnitSound(Audio.INF,Audio.SEL);
 						               break;
 						               case 1:
-						               Audio.PlayUnitSound(2,1);
+						               Audio.PlayUnitSound(Audio.MED,Audio.SEL);
 						               break;
 						               case 2:
-						               Audio.PlayUnitSound(3,1);
+						               Audio.PlayUnitSound(Audio.ENG,Audio.SEL);
 						               break;
 						               case 3:
-						               Audio.PlayUnitSound(4,1);
+						               Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						               break;
 						               case 4:
-						               Audio.PlayUnitSound(5,1);
+						               Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						               break;
 					               }
 
                                   }
 					                break;
 					                case 2:
-					                Audio.PlayUnitSound(6,1);
+					                Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
 					                break;
                                     case 4:
-                                    Audio.PlayUnitSound(6,1);
+                                    Audio.PlayUnitSound(Audio.TNK,Audio.SEL);
                                     break;
 					                case 5:
-					                Audio.PlayUnitSound(7,1);
+					                Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 					                break;
 					                }
 					                Audio.distance_multiplier=1;

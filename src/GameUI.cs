@@ -298,15 +298,15 @@ namespace game3d
             txt = Translation.translate(txt);
             if (Program.textbk == 1)
             {
-                Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x + 1, y + 1), (float)fontsize, fontsize / 8, new Color(0, 0, 0, (int)c.A));
+                Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x + 1, y + 1), fontsize, fontsize / 8, new Color(0, 0, 0, (int)c.A));
             }
-            Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x, y), (float)fontsize, fontsize / 8, c);
+            Raylib.DrawTextEx(gamefont, txt, new System.Numerics.Vector2(x, y), fontsize, fontsize / 8, c);
         }
         public static void CommsDamage()
         {
             for (int i = 0; i < Building.maxbuildings; i++)
             {
-                if (Building.buildingarray[i].category == 1)
+                if (Building.buildingarray[i].category == Building.SPACECOMMS)
                 {
                     var hpp = (Building.buildingarray[i].hp / Building.buildingarray[i].basehp);
                     var a = 255 - (int)(255 * hpp);
@@ -416,7 +416,7 @@ namespace game3d
                 return;
             }
             doproduction();
-            if (Building.IsCategoryAlive(8) == 0)
+            if (Building.IsCategoryAlive(Building.SCIENCEFACILITY) == 0)
             {
                 return;
             }
@@ -430,7 +430,7 @@ namespace game3d
                     upgradelevel[upgradeselected]++;
                     if (oldlevel == 4)
                     {
-                        Audio.VoiceNotify(3);
+                        Audio.VoiceNotify(Audio.ALERT_RESEARCHCOMPLETE);
                     }
                 }
                 if (upgradelevel[upgradeselected] > 4)
@@ -1117,7 +1117,7 @@ namespace game3d
         public static void handleupgrade(System.Numerics.Vector2 mouseposa)
         {
             NoMoveCam = 0;
-            if (Building.IsCategoryAlive(8, 1) == 0)
+            if (Building.IsCategoryAlive(Building.SCIENCEFACILITY, 1) == 0)
             {
                 return;
             }
@@ -1156,31 +1156,31 @@ namespace game3d
                             portraittime = 120;
                             switch (i)
                              {
-                                case 5:
+                                case upgrade_basic_training:
                                     portraitmsg = "More Survivable Infantry";
                                     break;
-                                case 3:
+                                case upgrade_better_ammo:
                                     portraitmsg = "Increased Infantry Damage";
                                     break;
-                                case 2:
+                                case upgrade_bigger_ammo_belt:
                                     portraitmsg = "More Ammo For Infantry";
                                     break;
-                                case 8:
+                                case upgrade_build_rate:
                                     portraitmsg = "Upgrade Production Rate";
                                     break;
-                                case 1:
+                                case upgrade_eng_range:
                                     portraitmsg = @"Upgrade Engineer Repair Range";
                                     break;
-                                case 4:
+                                case upgrade_firing_range:
                                     portraitmsg = "Upgrade Unit Firing Range";
                                     break;
-                                case 6:
+                                case upgrade_improved_armour:
                                     portraitmsg = "Upgrade Infantry Armour";
                                     break;
-                                case 7:
+                                case upgrade_tank_armour:
                                     portraitmsg = "Upgrade Tank Armour";
                                     break;
-                                case 0:
+                                case upgrade_medic_range:
                                     portraitmsg = "Upgrade Medic Healing Range";
                                     break;                                
                             }
@@ -1245,31 +1245,31 @@ namespace game3d
                 upgradename[i] = "";
                 switch (i)
                 {
-                    case 5:
+                    case upgrade_basic_training:
                         upgradename[i] = (Translation.translate("Training")+" ");
                         break;
-                    case 3:
+                    case upgrade_better_ammo:
                         upgradename[i] = (Translation.translate("Damage") + " ");
                         break;
-                    case 2:
+                    case upgrade_bigger_ammo_belt:
                         upgradename[i] = (Translation.translate("Ammo") + " ");
                         break;
-                    case 4:
+                    case upgrade_firing_range:
                         upgradename[i] = (Translation.translate("Range") + " ");
                         break;
-                    case 6:
+                    case upgrade_improved_armour:
                         upgradename[i] = (Translation.translate("Armour") + " ");
                         break;
-                    case 1:
+                    case upgrade_eng_range:
                         upgradename[i] = (Translation.translate("Engineer") + " ");
                         break;
-                    case 0:
+                    case upgrade_medic_range:
                         upgradename[i] = (Translation.translate("Medic") + " ");
                         break;
-                    case 8:
+                    case upgrade_build_rate:
                         upgradename[i] = (Translation.translate("Build Rate") + " ");
                         break;
-                    case 7:
+                    case upgrade_tank_armour:
                         upgradename[i] = (Translation.translate("Tank Armor") + " ");
                         break;
                 }
@@ -2027,8 +2027,7 @@ namespace game3d
 
                     if (msg != "" && msgtime > 0)
                     {
-                        string con = msg;
-                        DrawText(con, RescaleX(40), RescaleY(90), largefont, new Color(192, 192, 192, (int)a));
+                        DrawText(msg, RescaleX(40), RescaleY(90), largefont, new Color(192, 192, 192, (int)a));
                         overlay2alpha = 255;
                     }
 
@@ -2648,7 +2647,7 @@ namespace game3d
                         {
                             if (Building.buildingarray[j].hp > 0)
                             {
-                                if (Building.buildingarray[j].category == 4)
+                                if (Building.buildingarray[j].category == Building.BARRACKS)
                                 {
                                     Unit.unitarray[i].x = Building.buildingarray[j].x + 10;
                                     Unit.unitarray[i].z = Building.buildingarray[j].z + 10;
@@ -2663,13 +2662,13 @@ namespace game3d
                         {
                             if (Building.buildingarray[j].hp > 0)
                             {
-                                if (Building.buildingarray[j].category == 2 && unittype == 2)
+                                if (Building.buildingarray[j].category == Building.HEAVYVEHICLES && unittype == 2)
                                 {
                                     Unit.unitarray[i].x = Building.buildingarray[j].x + 10;
                                     Unit.unitarray[i].z = Building.buildingarray[j].z + 10;
                                     break;
                                 }
-                                if (Building.buildingarray[j].category == 7 && unittype == 5)
+                                if (Building.buildingarray[j].category == Building.ENGINEERING && unittype == 5)
                                 {
                                     Unit.unitarray[i].x = Building.buildingarray[j].x + 10;
                                     Unit.unitarray[i].z = Building.buildingarray[j].z + 10;
@@ -2712,12 +2711,12 @@ namespace game3d
                         {
                             if (ship.random.Next(0, 100) < 50)
                             {
-                                Audio.VoiceNotify(1);
+                                Audio.VoiceNotify(Audio.ALERT_UNITREADY);
                             }
                             else
                             {
                                 Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[i].x, Unit.unitarray[i].y, Unit.unitarray[i].z);
-                                Audio.PlayUnitSound(14, 14);
+                                Audio.PlayUnitSound(Audio.INFREADY, Audio.INFREADY);
                                 Audio.distance_multiplier = 1;
                             }
 
@@ -2726,18 +2725,18 @@ namespace game3d
                         {
                             if (ship.random.Next(0, 100) < 50)
                             {
-                                Audio.VoiceNotify(2);
+                                Audio.VoiceNotify(Audio.ALERT_VEHICLEREADY);
                             }
                             else
                             {
                                 Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[i].x, Unit.unitarray[i].y, Unit.unitarray[i].z);
                                 if (Unit.unitarray[i].shiptype == 2)
                                 {
-                                    Audio.PlayUnitSound(16, 16);
+                                    Audio.PlayUnitSound(Audio.TNKREADY, Audio.TNKREADY);
                                 }
                                 if (Unit.unitarray[i].shiptype == 5)
                                 {
-                                    Audio.PlayUnitSound(15, 15);
+                                    Audio.PlayUnitSound(Audio.WLKREADY, Audio.WLKREADY);
                                 }
                                 Audio.distance_multiplier = 1;
                             }
@@ -3127,12 +3126,12 @@ namespace game3d
                             DrawText(unittype, xx + 15, yy + 15, smallfont, txc);
                             if (designation != "")
                             {
-                                DrawText(designation, xx + 15, (int)(yy + smallfont + 15+5), smallfont, txc);
+                                DrawText(designation, xx + 15, yy + smallfont + 15+5, smallfont, txc);
                             }
-                            DrawText(fulltext, xx + 15, (int)(yy + (smallfont * 2) + 15+10), smallfont, txc);
+                            DrawText(fulltext, xx + 15, yy + (smallfont * 2) + 15+10, smallfont, txc);
                             if (Unit.unitarray[g].level > 0)
                             {
-                                DrawText(level, xx + 15, (int)(yy + (smallfont * 3) + 30), smallfont, txc);
+                                DrawText(level, xx + 15, yy + (smallfont * 3) + 30, smallfont, txc);
                             }
                         }
 
@@ -3242,7 +3241,7 @@ namespace game3d
                             {
                                 flyby.airstrike[j] = 1;
                                 ship.shiparray[i].hp = 0;
-                                Audio.VoiceNotify(11);
+                                Audio.VoiceNotify(Audio.ALERT_AIRSTRIKE);
                                 return;
                             }
                         }
@@ -3256,7 +3255,7 @@ namespace game3d
                             {
                                 flyby.airstrike[j] = 1;
                                 ship.shiparray[i].hp = 0;
-                                Audio.VoiceNotify(11);
+                                Audio.VoiceNotify(Audio.ALERT_AIRSTRIKE);
                                 return;
                             }
                         }
@@ -3363,12 +3362,12 @@ namespace game3d
                     resetsnowing = ship.random.Next(0, 2);
                     groundfog = ship.random.Next(0, 2);
                 }
-                var rfreebuild = ship.random.Next(-5, Program.reducefoliage + 5);
-                if (rfreebuild < Program.reducefoliage)
+                var rreducefoliage = ship.random.Next(-5, Program.reducefoliage + 5);
+                if (rreducefoliage < Program.reducefoliage)
                 {
-                    rfreebuild = Program.reducefoliage;
+                    rreducefoliage = Program.reducefoliage;
                 }
-                reducefoliage = rfreebuild;
+                reducefoliage = rreducefoliage;
                 var foggy = ship.random.Next(0, 4);
                 switch (foggy)
                 {
@@ -3437,13 +3436,13 @@ namespace game3d
 
         public static int RescaleX(float x)
         {
-            int y = (int)((float)x * (float)Program.resx / 1920);
+            int y = (int)(x * (float)Program.resx / 1920);
             return y;
         }
 
         public static int RescaleY(float x)
         {
-            int y = (int)((float)x * (float)Program.resy / 1080);
+            int y = (int)(x * (float)Program.resy / 1080);
             return y;
         }
     }
