@@ -214,7 +214,7 @@ namespace game3d
                 category = i;
                 if (category == 5)
                 {
-                    category = 9;
+                    category = POWERGENERATOR;
                 }
                 diffuse = Raylib.LoadTexture("media/buildings/bld-0" + type + "-blue.png");
                 UnloadHelper.AddTexture(diffuse);
@@ -537,7 +537,7 @@ namespace game3d
                     {
                         buildingarray[i].strucktime -= ship.delta;
                     }
-                    if (buildingarray[i].category == 6)//radar desamge
+                    if (buildingarray[i].category == RADAR)//radar desamge
                     {
                         var old = GameUI.radardamage;
                         GameUI.radardamage = 1f - buildingarray[i].hp / buildingarray[i].basehp;
@@ -588,7 +588,7 @@ namespace game3d
                         }
                         //death sounds
                     }
-                    if (buildingarray[i].category == 6)//radar desamge
+                    if (buildingarray[i].category == RADAR)//radar desamge
                     {
                         GameUI.radardamage = 1;
                     }
