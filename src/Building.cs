@@ -545,7 +545,7 @@ namespace game3d
                         var almost = (int)(GameUI.radardamage * 10);
                         if (before != almost && almost < before)
                         {
-                            Audio.PlayUnitSound(1, 9);//char
+                            Audio.PlayUnitSound(1, Audio.LOSINGRADAR);//char
                         }
                     }
                 }
@@ -565,24 +565,24 @@ namespace game3d
                         {
                             case AIRTRAFFICCONTROL:
                                 {
-                                    Audio.PlayUnitSound(1, 6);//char
+                                    Audio.PlayUnitSound(1, Audio.LOSTAIR);//char
                                     break;
                                 }
                             case ENGINEERING:
                             case HEAVYVEHICLES:
                             case SPACECOMMS:
                                 {
-                                    Audio.PlayUnitSound(1, 7);//char
+                                    Audio.PlayUnitSound(1, Audio.LOSTFACTORY);//char
                                     break;
                                 }
                             case BARRACKS:
                                 {
-                                    Audio.PlayUnitSound(1, 5);
+                                    Audio.PlayUnitSound(1, Audio.LOSTBARRACKS);
                                     break;
                                 }
                             case POWERGENERATOR:
                                 {
-                                    Audio.PlayUnitSound(1, 8);
+                                    Audio.PlayUnitSound(1, Audio.LOSTPOWER);
                                     break;
                                 }
                         }
