@@ -505,7 +505,7 @@ namespace game3d
                     }
                     if (Program.damagelevel > 0)
                     {
-                        float amount = (float)buildingarray[i].hp / (float)(buildingarray[i].basehp + 1);
+                        float amount = buildingarray[i].hp / (buildingarray[i].basehp + 1);
                         if (amount < 0.8)
                         {
 
