@@ -542,8 +542,8 @@ namespace game3d
                         var old = GameUI.radardamage;
                         GameUI.radardamage = 1f - buildingarray[i].hp / buildingarray[i].basehp;
                         var before = (int)(old * 10);
-                        var almost = (int)(GameUI.radardamage * 10);
-                        if (before != almost && almost < before)
+                        var after = (int)(GameUI.radardamage * 10);
+                        if (before != after && after < before)
                         {
                             Audio.PlayUnitSound(1, Audio.LOSINGRADAR);//char
                         }
