@@ -3,7 +3,6 @@ using System.Runtime.Versioning;
 using System.Numerics;
 using static Raylib_cs.Raylib;
 using static game3d.GameUI;
-using static game3d.GameUI;
 
 using Raylib_cs;
 
