@@ -109,14 +109,14 @@ namespace game3d
 
 		private static void sort()
 		{
-			string[] usedbuffer = new string[enwords.Length];
+			string[] enbuffer = new string[enwords.Length];
 			string[] mybuffer = new string[mywords.Length];
 			bool[] used = new bool[enwords.Length];
 			sorted = false;
 			string highest_str = "";
 			for (int i = 0; i < enwords.Length; i++)
 			{
-				usedbuffer[i] = "";
+				enbuffer[i] = "";
 				mybuffer[i]="";
 				used[i] = false;
 			}
@@ -134,11 +134,11 @@ namespace game3d
 				}
 				if (highest != -1)
 				{
-					for (int i = usedbuffer.Length-1; i >= 0; i--)
+					for (int i = enbuffer.Length-1; i >= 0; i--)
 					{
-						if (usedbuffer[i] == "" && mybuffer[i] == "")
+						if (enbuffer[i] == "" && mybuffer[i] == "")
 						{
-							usedbuffer[i] = enwords[highest];
+							enbuffer[i] = enwords[highest];
 							mybuffer[i] = mywords[highest];
 							used[highest] = true;
 							break;
@@ -153,7 +153,7 @@ namespace game3d
 			{
 				for (int i = 0; i < enwords.Length; i++)
 				{
-					enwords[i] = usedbuffer[i];
+					enwords[i] = enbuffer[i];
 					mywords[i] = mybuffer[i];
 				}
 			}
