@@ -174,7 +174,6 @@ namespace game3d
 			int check = (lowerBound + upperBound) / 2;
 			int prevcheck = check - 1;
 			int failed = 0;
-			int sum= lowerBound + upperBound;
 			while (output=="" && prevcheck!=check)
 			{
 				prevcheck = check;
@@ -195,7 +194,6 @@ namespace game3d
 						}
 					}
 				}
-				sum = lowerBound + upperBound;
 				if (compare > 0)
 				{
 					upperBound = check;
