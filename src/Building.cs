@@ -214,7 +214,7 @@ namespace game3d
                 category = i;
                 if (category == 5)
                 {
-                    category = 9;
+                    category = POWERGENERATOR;
                 }
                 diffuse = Raylib.LoadTexture("media/buildings/bld-0" + type + "-blue.png");
                 UnloadHelper.AddTexture(diffuse);
@@ -505,7 +505,7 @@ namespace game3d
                     }
                     if (Program.damagelevel > 0)
                     {
-                        float amount = (float)buildingarray[i].hp / (float)(buildingarray[i].basehp + 1);
+                        float amount = buildingarray[i].hp / (buildingarray[i].basehp + 1);
                         if (amount < 0.8)
                         {
 
@@ -537,15 +537,15 @@ namespace game3d
                     {
                         buildingarray[i].strucktime -= ship.delta;
                     }
-                    if (buildingarray[i].category == 6)//radar desamge
+                    if (buildingarray[i].category == RADAR)//radar desamge
                     {
                         var old = GameUI.radardamage;
                         GameUI.radardamage = 1f - buildingarray[i].hp / buildingarray[i].basehp;
                         var before = (int)(old * 10);
-                        var almost = (int)(GameUI.radardamage * 10);
-                        if (before != almost && almost < before)
+                        var after = (int)(GameUI.radardamage * 10);
+                        if (before != after && after < before)
                         {
-                            Audio.PlayUnitSound(1, 9);//char
+                            Audio.PlayUnitSound(1, Audio.LOSINGRADAR);//char
                         }
                     }
                 }
@@ -565,30 +565,30 @@ namespace game3d
                         {
                             case AIRTRAFFICCONTROL:
                                 {
-                                    Audio.PlayUnitSound(1, 6);//char
+                                    Audio.PlayUnitSound(1, Audio.LOSTAIR);//char
                                     break;
                                 }
                             case ENGINEERING:
                             case HEAVYVEHICLES:
                             case SPACECOMMS:
                                 {
-                                    Audio.PlayUnitSound(1, 7);//char
+                                    Audio.PlayUnitSound(1, Audio.LOSTFACTORY);//char
                                     break;
                                 }
                             case BARRACKS:
                                 {
-                                    Audio.PlayUnitSound(1, 5);
+                                    Audio.PlayUnitSound(1, Audio.LOSTBARRACKS);
                                     break;
                                 }
                             case POWERGENERATOR:
                                 {
-                                    Audio.PlayUnitSound(1, 8);
+                                    Audio.PlayUnitSound(1, Audio.LOSTPOWER);
                                     break;
                                 }
                         }
                         //death sounds
                     }
-                    if (buildingarray[i].category == 6)//radar desamge
+                    if (buildingarray[i].category == RADAR)//radar desamge
                     {
                         GameUI.radardamage = 1;
                     }
