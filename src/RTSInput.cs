@@ -1126,9 +1126,9 @@ return (bz2);
                  }
                     if (uc>0)
                     {
-	                if (uc>Unit.MAXSELECT)
+	                if (uc>12)
 	                {
-		                uc=Unit.MAXSELECT;
+		                uc=12;
 	                }
                      
                      selectedunits=new int[uc];
