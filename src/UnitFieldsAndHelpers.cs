@@ -61,10 +61,6 @@ partial class Unit
 	public const int ENGINEER=2;
 	public const int SERGEANT=3;
 	public const int HEAVY=4;
-	public const int medic=1;
-	public const int engineer=2;
-	public const int sergeant=3;
-	public const int heavy=4;
 	public const int bigdude=5;
 
 	public int soldiertype;
@@ -620,14 +616,14 @@ partial class Unit
 			{
 				if ( unitarray[w].leader == unitarray[i].leader )
 				{
-					if ( unitarray[w].soldiertype == medic )
+					if ( unitarray[w].soldiertype == MEDIC )
 					{
 						if ( unitarray[w].hp > 0 )
 						{
 							if ( i != w ) // not himself
 							{
 								int rando=random.Next(1,7);
-								if ( rando== 1 || rando <= 2 && unitarray[i].soldiertype == sergeant )
+								if ( rando== 1 || rando <= 2 && unitarray[i].soldiertype == SERGEANT )
 								{
 									// resurrected after being hit by medic
 									unitarray[i].levelmsgtime=300;

@@ -460,21 +460,21 @@ namespace game3d
                     {
                         if (nmedic == 0)
                         {
-                            unitarray[i].soldiertype = medic;
+                            unitarray[i].soldiertype = MEDIC;
                             nmedic = 1;
                             unitarray[i].rank = "Mdc.";
                         }
                         else
                         if (nengineer == 0)
                         {
-                            unitarray[i].soldiertype = engineer;
+                            unitarray[i].soldiertype = ENGINEER;
                             nengineer = 1;
                             unitarray[i].rank = "Eng.";
                         }
                         else
                         if (nsergeant == 0)
                         {
-                            unitarray[i].soldiertype = sergeant;
+                            unitarray[i].soldiertype = SERGEANT;
                             nsergeant = 1;
                             unitarray[i].rank = "Sgt.";
                         }
