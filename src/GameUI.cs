@@ -1525,7 +1525,7 @@ namespace game3d
                 if (Unit.unitarray[g].race == 1 && Unit.unitarray[g].hp > 0 && Unit.unitarray[g].shiptype % 10 == 1)
                 {
                     soldiers++;
-                    if (Unit.unitarray[g].soldiertype == 2)
+                    if (Unit.unitarray[g].soldiertype == Unit.ENGINEER)
                     {
                         engineers++;
                     }
@@ -1588,7 +1588,7 @@ namespace game3d
             {
                 Audio.MoveInfantry();
             }
-            int[] soldiertypes = { 0, 0, 0, 3, 1, 2, 4 };
+            int[] soldiertypes = { 0, 0, 0, Unit.SERGEANT, Unit.MEDIC, Unit.ENGINEER, Unit.HEAVY };
             foreach (int g in RTSInput.selectedunits)
             {
                 Unit u = Unit.unitarray[g];
@@ -1620,7 +1620,7 @@ namespace game3d
                         }
                         break;
                     default:
-                        if (u.soldiertype == 2)
+                        if (u.soldiertype == Unit.ENGINEER)
                         {
                             u.worktype = action - 6;
                             u.workx = u.x;
@@ -1765,7 +1765,7 @@ namespace game3d
                                         portraiton = 1;
                                     }
                                 }
-                                if (Unit.unitarray[j].soldiertype == 3)
+                                if (Unit.unitarray[j].soldiertype == Unit.SERGEANT)
                                 {
                                     if (portraiton < 2)
                                     {
@@ -2414,16 +2414,16 @@ namespace game3d
                             }
                             switch (Unit.unitarray[i].soldiertype)
                             {
-                                case 1:
+                                case Unit.MEDIC:
                                     Raylib.DrawTextureEx(medic, new System.Numerics.Vector2(vv2c.X - 16 * gscale * megascale, vv2.Y - 16 * gscale * megascale), 0, 0.5f * gscale * megascale, Color.White);
                                     break;
-                                case 3:
+                                case Unit.SERGEANT:
                                     Raylib.DrawTextureEx(sergeant, new System.Numerics.Vector2(vv2c.X - 16 * gscale * megascale, vv2.Y - 16 * gscale * megascale), 0, 0.5f * gscale * megascale, Color.White);
                                     break;
-                                case 2:
+                                case Unit.ENGINEER:
                                     Raylib.DrawTextureEx(engineer, new System.Numerics.Vector2(vv2c.X - 16 * gscale * megascale, vv2.Y - 16 * gscale * megascale), 0, 0.5f * gscale * megascale, Color.White);
                                     break;
-                                case 4:
+                                case Unit.HEAVY:
                                     Raylib.DrawTextureEx(heavy, new System.Numerics.Vector2(vv2c.X - 16 * gscale * megascale, vv2.Y - 16 * gscale * megascale), 0, 0.5f * gscale * megascale, Color.White);
                                     break;
                             }
@@ -3033,22 +3033,22 @@ namespace game3d
                             string fulltext = ((int)Unit.unitarray[g].hp).ToString() + "/" + ((int)Unit.unitarray[g].basehp).ToString();
                             string level = "Level:" + Unit.unitarray[g].level.ToString();
                             Color txc = Color.LightGray;
-                            if (Unit.unitarray[g].soldiertype == 1)
+                            if (Unit.unitarray[g].soldiertype == Unit.MEDIC)
                             {
                                 designation = "Medic";
                                 txc = Color.White;
                             }
-                            if (Unit.unitarray[g].soldiertype == 2)
+                            if (Unit.unitarray[g].soldiertype == Unit.ENGINEER)
                             {
                                 designation = "Engineer";
                                 txc = Color.Yellow;
                             }
-                            if (Unit.unitarray[g].soldiertype == 3)
+                            if (Unit.unitarray[g].soldiertype == Unit.SERGEANT)
                             {
                                 designation = "Sergeant";
                                 txc = Color.Purple;
                             }
-                            if (Unit.unitarray[g].soldiertype == 4)
+                            if (Unit.unitarray[g].soldiertype == Unit.HEAVY)
                             {
                                 designation = "Heavy";
                                 txc = new Color(50, 255, 255, 255);
@@ -3269,7 +3269,7 @@ namespace game3d
             if (Unit.unitarray[k].race == 1 && Unit.unitarray[k].hp > 0 && Unit.unitarray[k].soldiertype == 0 && Unit.unitarray[k].leader == -1)
             {
                 //Promote him to sergeant
-                Unit.unitarray[k].soldiertype = 3;
+                Unit.unitarray[k].soldiertype = Unit.SERGEANT;
                 Unit.unitarray[k].rank = "Sgt.";
                 Unit.unitarray[k].leader = k;
                 int o = 4;

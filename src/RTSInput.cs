@@ -469,16 +469,16 @@ public class RTSInput
                        case 0:
                           Audio.PlayUnitSound(Audio.INF,Audio.MOV);
                        break;
-                       case 1:
+                       case Unit.MEDIC:
                           Audio.PlayUnitSound(Audio.MED,Audio.MOV);
                        break;
-                       case 2:
+                       case Unit.ENGINEER:
                           Audio.PlayUnitSound(Audio.ENG,Audio.MOV);
                        break;
-                       case 3:
+                       case Unit.SERGEANT:
                           Audio.PlayUnitSound(Audio.SGT,Audio.MOV);
                        break;
-                       case 4:
+                       case Unit.HEAVY:
                           Audio.PlayUnitSound(Audio.HVY,Audio.MOV);
                        break;
                    }
@@ -977,16 +977,16 @@ return (bz2);
 						        case 0:
 						        Audio.PlayUnitSound(Audio.INF,Audio.SEL);
 						        break;
-						        case 1:
+						        case Unit.MEDIC:
 						        Audio.PlayUnitSound(Audio.MED,Audio.SEL);
 						        break;
-						        case 2:
+						        case Unit.ENGINEER:
 						        Audio.PlayUnitSound(Audio.ENG,Audio.SEL);
 						        break;
-						        case 3:
+						        case Unit.SERGEANT:
 						        Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						        break;
-						        case 4:
+						        case Unit.HEAVY:
 						        Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						        break;
 					        }
@@ -1176,16 +1176,16 @@ return (bz2);
 						               case 0:
 						               Audio.PlayUnitSound(Audio.INF,Audio.SEL);
 						               break;
-						               case 1:
+						               case Unit.MEDIC:
 						               Audio.PlayUnitSound(Audio.MED,Audio.SEL);
 						               break;
-						               case 2:
+						               case Unit.ENGINEER:
 						               Audio.PlayUnitSound(Audio.ENG,Audio.SEL);
 						               break;
-						               case 3:
+						               case Unit.SERGEANT:
 						               Audio.PlayUnitSound(Audio.SGT,Audio.SEL);
 						               break;
-						               case 4:
+						               case Unit.HEAVY:
 						               Audio.PlayUnitSound(Audio.HVY,Audio.SEL);
 						               break;
 					               }
