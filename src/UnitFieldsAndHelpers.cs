@@ -536,7 +536,7 @@ partial class Unit
 			if ( ship.random.NextDouble() < 0.03 )
 			{
 				Audio.CalculateDistanceMultiplier(Program.demomode,unitarray[i].x,unitarray[i].y,unitarray[i].z);
-				Audio.PlayUnitSound(11,11); // player dies
+				Audio.PlayUnitSound(Audio.COMBAT,Audio.COMBAT); // player dies
 				Audio.distance_multiplier=1;
 			}
 		}
@@ -553,13 +553,13 @@ partial class Unit
 			sca=3.5f;
 			if ( unitarray[i].race == 1 )
 			{
-				Audio.VoiceNotify(8); // lost squadmate
+				Audio.VoiceNotify(Audio.ALERT_VEHICLELOST);
 			}
 		}
 		if ( unitarray[i].shiptype%10 != 1 )
 		{
 			Audio.CalculateDistanceMultiplier(Program.demomode,unitarray[i].x,unitarray[i].y,unitarray[i].z);
-			Audio.PlayUnitSound(13,13); // enemy death
+			Audio.PlayUnitSound(Audio.TANKDIE,Audio.TANKDIE);
 			Audio.distance_multiplier=1;
 		}
 

@@ -145,7 +145,7 @@ namespace game3d {
                                 portraittime = 360f;
                                 portraitmsg = "Battlecruiser has been lost!";
                                 Audio.Notification();
-                                Audio.VoiceNotify(4);
+                                Audio.VoiceNotify(Audio.ALERT_BATTLECRUISERLOST);
                                 portraiton = starshipportraitid;
                             }
                         }
@@ -178,7 +178,7 @@ namespace game3d {
                         Program.deploy--;
                         if (Program.deploying <= 0f) {
                             Program.deploying = 300f;
-                            Audio.VoiceNotify(5);
+                            Audio.VoiceNotify(Audio.ALERT_ENEMYWAVEINBOUND);
                         }
                         if (shiparray[i].deploytroopstime == 0f) {
                             shiparray[i].deploytroopstime = 600f;
