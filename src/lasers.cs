@@ -107,7 +107,7 @@ namespace game3d
 
         public static void createbeam(float x,float y,float z, float ex,float ey,float ez,int race,float damage)
         {
-Audio.PlayUnitSound(17,17);
+Audio.PlayUnitSound(Audio.PILOTCHATTER,Audio.PILOTCHATTER);
             for (int i=0;i<maxlaser;i++)
             {
                 if (laserarray[i].lifetime <= 0)
@@ -154,7 +154,7 @@ Audio.PlayUnitSound(17,17);
                         Audio.Notification();
                         Audio.CalculateDistanceMultiplier(Program.demomode, Building.buildingarray[i].x, Building.buildingarray[i].y, Building.buildingarray[i].z);
                         Audio.Building_Death();
-                        Audio.VoiceNotify(0);
+                        Audio.VoiceNotify(Audio.ALERT_BUILDINGLOST);
                         Audio.distance_multiplier = 1.0f;
 
                         if (GameUI.portraitmsg == "")
@@ -296,7 +296,7 @@ Audio.PlayUnitSound(17,17);
         {
             float scaling = 2.5f;
 
-            Audio.PlayUnitSound(17,17);
+            Audio.PlayUnitSound(Audio.PILOTCHATTER,Audio.PILOTCHATTER);
 
             // game dimension scaling
             for (int i = 0; i < maxlaser; i++)
@@ -329,7 +329,7 @@ Audio.PlayUnitSound(17,17);
         {
             float scaling = 0.67f;
 
-            Audio.PlayUnitSound(17,17);
+            Audio.PlayUnitSound(Audio.PILOTCHATTER,Audio.PILOTCHATTER);
 
             // game dimension scaling
 
