@@ -31,7 +31,7 @@ namespace game3d
             unsafe
             {
                 cmodel.Materials->Shader = cshader;
-                Raylib.SetMaterialTexture((Material*)cmodel.Materials, MaterialMapIndex.Albedo, cdiffuse);
+                Raylib.SetMaterialTexture(cmodel.Materials, MaterialMapIndex.Albedo, cdiffuse);
             }
             Raylib.SetShaderValueTexture(cshader, cshadertex0, cdiffuse);
 
@@ -300,13 +300,13 @@ namespace game3d
                     unsafe
                     {
                         model.Materials->Shader = shader;
-                        Raylib.SetMaterialTexture((Material*)model.Materials, MaterialMapIndex.Albedo, diffuse);
-                        Raylib.SetMaterialTexture((Material*)model.Materials, MaterialMapIndex.Metalness, specular);
-                        Raylib.SetMaterialTexture((Material*)model.Materials, MaterialMapIndex.Normal, noisetex);
+                        Raylib.SetMaterialTexture(model.Materials, MaterialMapIndex.Albedo, diffuse);
+                        Raylib.SetMaterialTexture(model.Materials, MaterialMapIndex.Metalness, specular);
+                        Raylib.SetMaterialTexture(model.Materials, MaterialMapIndex.Normal, noisetex);
                         lod.Materials->Shader = shader;
-                        Raylib.SetMaterialTexture((Material*)lod.Materials, MaterialMapIndex.Albedo, diffuse);
-                        Raylib.SetMaterialTexture((Material*)lod.Materials, MaterialMapIndex.Metalness, specular);
-                        Raylib.SetMaterialTexture((Material*)lod.Materials, MaterialMapIndex.Normal, noisetex);
+                        Raylib.SetMaterialTexture(lod.Materials, MaterialMapIndex.Albedo, diffuse);
+                        Raylib.SetMaterialTexture(lod.Materials, MaterialMapIndex.Metalness, specular);
+                        Raylib.SetMaterialTexture(lod.Materials, MaterialMapIndex.Normal, noisetex);
                     }
                     Raylib.SetShaderValueTexture(shader, shadertex0, diffuse);
                     Raylib.SetShaderValueTexture(shader, shadertex1, specular);
@@ -554,7 +554,7 @@ namespace game3d
                     if (buildingarray[i].ohp > 0)
                     {
                         changed = 1;
-                        Scoring.addtoscore(3);
+                        Scoring.addtoscore(Scoring.BUILDINGDIE);
                         buildingarray[i].ohp = 0;
                         debris.DebrisExplosion(-1, i);
                         debris.DebrisExplosion(-1, i);
