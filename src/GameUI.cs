@@ -2769,7 +2769,7 @@ namespace game3d
                         }
                     }
 
-                    Scoring.addtoscore(1);
+                    Scoring.addtoscore(Scoring.BUILD);
 
                     return;
                 }
