@@ -370,7 +370,7 @@ partial class Unit
 		if ( shiptype == 2 ||
 			shiptype == 3 ||
 			shiptype == 4 ||
-			shiptype == 12 )
+			shiptype == SENTRY )
 		{
 			if ( animframe != 0 )
 			{
@@ -425,7 +425,6 @@ partial class Unit
 	{
 		float sca=7.5f;
 		int st=unitarray[i].soldiertype;
-		// sentry
 		if ( unitarray[i].shiptype == Unit.SENTRY ) { sca*=0.35f; }
 		if ( unitarray[i].shiptype == 6 ) { sca*=0.44f; } // boss
 		if ( unitarray[i].shiptype == 1 )
@@ -506,7 +505,7 @@ partial class Unit
 		if ( shiptype == 2 || // tank
 			shiptype == 4 || // enemy tank
 			shiptype == 5 || // walker
-			shiptype == 12 || // sentry
+			shiptype == SENTRY ||
 			shiptype == 6 ) // boss
 		{
 			soldiertype=-1;
@@ -565,7 +564,7 @@ partial class Unit
 
 		if ( unitarray[i].shiptype == 2 || // tank
 			unitarray[i].shiptype == 4 || // enemy tank
-			unitarray[i].shiptype == 12 || // sentry
+			unitarray[i].shiptype == SENTRY ||
 			unitarray[i].shiptype == 6 ) // boss
 		{
 			debris.DebrisExplosion(i,-1);
