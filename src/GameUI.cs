@@ -2592,7 +2592,7 @@ namespace game3d
                         }
                         else
                         {
-                            if (unittype == 12)
+                            if (unittype == Unit.SENTRY)
                             {
                                 msg = "Sentry Produced";
                                 if (portraitmsg == "" && NOPORTRAIT == 0)
@@ -2742,7 +2742,7 @@ namespace game3d
                             }
                         }
                     }
-                    if (Unit.unitarray[i].shiptype == 12)
+                    if (Unit.unitarray[i].shiptype == Unit.SENTRY)
                     {
                         //set fixed position
                         for (int j = 0; j < Unit.unitarray.Length; j++)

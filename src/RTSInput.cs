@@ -72,7 +72,7 @@ public class RTSInput
 								   aframe2-=aframe2%10;
 							   }
 						   }
-                            if (Unit.unitarray[i2].shiptype==2||Unit.unitarray[i2].shiptype==4||Unit.unitarray[i2].shiptype==12)
+                            if (Unit.unitarray[i2].shiptype==2||Unit.unitarray[i2].shiptype==4||Unit.unitarray[i2].shiptype==Unit.SENTRY)
                             {
                                 aframe2=0;
                             }
@@ -230,7 +230,7 @@ public class RTSInput
 							}
 						}
                          if (Unit.unitarray[i2].shiptype==2||Unit.unitarray[i2].shiptype==4
-                         ||Unit.unitarray[i2].shiptype==12)
+                         ||Unit.unitarray[i2].shiptype==Unit.SENTRY)
                          {
                              aframe2=0;
                          }
@@ -744,7 +744,7 @@ return (bz2);
 								    }
 							    }
                                  if (Unit.unitarray[i2].shiptype==2||Unit.unitarray[i2].shiptype==4
-                               ||Unit.unitarray[i2].shiptype==12)
+                               ||Unit.unitarray[i2].shiptype==Unit.SENTRY)
                                  {
                                      aframe2=0;
                                  }
@@ -795,7 +795,7 @@ return (bz2);
                 bestdistance=1000; 
                 for (int i2 = 0; i2 < Unit.maxunits; i2++)
                 {
-                    if (Unit.unitarray[i2].shiptype!=3&&Unit.unitarray[i2].hp>0.0f&&Unit.unitarray[i2].race==2&&Unit.unitarray[i2].shiptype!=12)
+                    if (Unit.unitarray[i2].shiptype!=3&&Unit.unitarray[i2].hp>0.0f&&Unit.unitarray[i2].race==2&&Unit.unitarray[i2].shiptype!=Unit.SENTRY)
                     {
 				        var vector=new Vector3(Unit.unitarray[i2].x,Unit.unitarray[i2].y,Unit.unitarray[i2].z);
 				        var res = Raylib.GetWorldToScreen(vector, camera);
@@ -949,7 +949,7 @@ return (bz2);
                         Unit.unitarray[id].selectiontime=3;
 				        //Audio code Here
 				        Audio.CalculateDistanceMultiplier(Program.demomode, Unit.unitarray[id].x,Unit.unitarray[id].y,Unit.unitarray[id].z);
-				        switch (Unit.unitarray[id].shiptype==12 ? 12 : Unit.unitarray[id].shiptype%10)
+				        switch (Unit.unitarray[id].shiptype==Unit.SENTRY ? Unit.SENTRY : Unit.unitarray[id].shiptype%10)
 				        {
 				        case 1:
 				        //infantry
@@ -1002,7 +1002,7 @@ return (bz2);
 				        case 5:
 				        Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 				        break;
-				        case 12:
+				        case Unit.SENTRY:
 				        Audio.PlayUnitSound(Audio.WLK,Audio.SEL);
 				        break;
 				        case 3:
@@ -1109,7 +1109,7 @@ return (bz2);
                      else
 
                      //exclude non-selectables
-                     if (Unit.unitarray[i].shiptype==3||Unit.unitarray[i].shiptype==12)
+                     if (Unit.unitarray[i].shiptype==3||Unit.unitarray[i].shiptype==Unit.SENTRY)
                      {
                          //do nothing
                      }
@@ -1135,7 +1135,7 @@ return (bz2);
                      int j=0;
                      for (int i=0;i<Unit.maxunits;i++)
                      {
-	                     if (Unit.unitarray[i].shiptype==3||Unit.unitarray[i].shiptype==12||Unit.unitarray[i].amode==100)
+	                     if (Unit.unitarray[i].shiptype==3||Unit.unitarray[i].shiptype==Unit.SENTRY||Unit.unitarray[i].amode==100)
 	                     {
 		                     //do nothing
 	                     }
