@@ -530,7 +530,7 @@ namespace game3d
                     }
                     if (u.shiptype == 11 && aframe2 > 10 && aframe2 < 90) aframe2 -= aframe2 % 5;
                     if (u.shiptype == 21 && aframe2 > 920 && aframe2 < 1010) aframe2 -= aframe2 % 10;
-                    if (u.shiptype == 2 || u.shiptype == 4 || u.shiptype == SENTRY) aframe2 = 0;
+                    if (u.shiptype == 2 || u.shiptype == 3 || u.shiptype == 4 || u.shiptype == SENTRY) aframe2 = 0;
                 }
                 if (u.shader.Id != lastshader) // units of a type share a shader
                 {

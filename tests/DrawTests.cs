@@ -78,6 +78,22 @@ namespace game3d.Tests
             tank.model[0] = kept;
             tank.hp = hp;
 
+            Unit dropship = Array.Find(Unit.unitarray, u => u.race == 1 && u.shiptype == 3);
+            kept = dropship.model[0];
+            hp = dropship.hp;
+            dropship.model[0] = m;
+            dropship.hp = dropship.basehp;
+            dropship.x = 60;
+            dropship.z = -60;
+            InputTests.jumpto(dropship.x, dropship.z);
+            dropship.aframe = 4100; // a long flight: past the last of its frames
+            dropship.ordertoy = -90; // still flying: off the scene, as when its cargo is dropped
+            dropship.ordertox = 3000;
+            dropship.ordertoz = dropship.z;
+            Assert.Equal(1, drawnat(() => new Vector3(dropship.x, dropship.y + dropship.offy, dropship.z)));
+            dropship.model[0] = kept;
+            dropship.hp = hp;
+
             Building b = Building.buildingarray[1];
             kept = b.model;
             b.model = m;
