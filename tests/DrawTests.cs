@@ -118,6 +118,7 @@ namespace game3d.Tests
             Program.gamestate = Program.SPACEBATTLE;
             Model m = cube();
             Program.followi = 0; // the space camera follows it
+            Program.camerashake = 0;
             ship s = ship.shiparray[0];
             Model kept = s.model;
             s.model = m;

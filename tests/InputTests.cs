@@ -98,6 +98,7 @@ namespace game3d.Tests
         public void The_camera_scrolls_at_a_screen_edge_unless_over_the_hud_and_jumps_where_the_minimap_asks()
         {
             newbattle();
+            jumpto(0, -60); // well inside the camera's clamp, wherever the test before left it
             Vector3 t = Program.camtarget;
             Program.camerashake = 0;
             step(0, Program.resy / 2);
